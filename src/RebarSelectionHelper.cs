@@ -151,7 +151,8 @@ class RebarSelectionHelper
         {
             Default = 0,
             Alternate = 1,
-            Custom = 2
+            Custom = 2,
+            Stirrup = 3
         }
     }
 }

@@ -171,7 +171,7 @@ class SpiralStairBuilder
                 .ForEach(n => face.Disconnect(n));
         }
         var sharedLines = GetSharedLines(nodes);
-        sharedLines.ForEach(l => UI.DrawLine(l.Point1, l.Point2, "a", "b"));
+        sharedLines.ToList().ForEach(l => UI.DrawLine(l.Point1, l.Point2, "a", "b"));
         var tarray = new List<T3D.LineSegment>();
         foreach (var a in nodes)
         {

@@ -9,13 +9,14 @@ using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;
 using Tekla.Structures.Model.UI;
 using CS_Spiral_concrete_stairs_Net_m006;
-using CS_Spiral_concrete_stairs_Net_m006.CS_Spiral_concrete_stairs_Net_m006;
+using static CS_Spiral_concrete_stairs_Net_m006.CS_Spiral_concrete_stairs_Net_m006;
 using cs_net_lib;
 using cs_net_lib.Extensions;
-using cs_net_lib.Intersect;
+using static cs_net_lib.Intersect;
 using Point = Tekla.Structures.Geometry3d.Point;
 using Line = Tekla.Structures.Geometry3d.Line;
 using Plane = Tekla.Structures.Geometry3d.Plane;
+using Model = Tekla.Structures.Model.Model;
 
 /// <summary>
 /// Cuts edge profiles into concrete step plates. The public point lists gather one entry per cut,

@@ -8,8 +8,9 @@ using Tekla.Structures.Model.Operations;
 using cs_net_lib;
 using Tekla.Structures.Model;
 using CS_Spiral_concrete_stairs_Net_m006;
-using CS_Spiral_concrete_stairs_Net_m006.CS_Spiral_concrete_stairs_Net_m006;
+using static CS_Spiral_concrete_stairs_Net_m006.CS_Spiral_concrete_stairs_Net_m006;
 using Polygon = Tekla.Structures.Model.Polygon;
+using Model = Tekla.Structures.Model.Model;
 
 
 internal class StairPlateBuilder
@@ -684,7 +685,7 @@ internal class StairPlateBuilder
             var current = new Point(points[i].X, points[i].Y, 0.0);
             var previous = new Point(points[i - 1].X, points[i - 1].Y, 0.0);
             var below = new Point(current.X, current.Y, -10000.0);
-            var offset = data.CastPLT / 2;
+            var offset = data.CastPLT / 2.0;
 
             Point previousOffset = null;
             Point nextOffset = null;

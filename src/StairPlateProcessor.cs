@@ -5,6 +5,7 @@ using Tekla.Structures.Model;
 using Tekla.Structures.Geometry3d;
 using CS_Spiral_concrete_stairs_Net_m006;
 using cs_net_lib;
+using Model = Tekla.Structures.Model.Model;
 
 class StairPlateProcessor
 {

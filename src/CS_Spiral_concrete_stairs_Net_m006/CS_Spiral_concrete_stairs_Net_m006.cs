@@ -238,169 +238,280 @@ namespace CS_Spiral_concrete_stairs_Net_m006
             security.SecretVersionNumberString = StringResolver.LookupString(8601);
             bool permitted = security.ObtainPermission(true);
             if (permitted)
+                BuildStairs(Input);
+            return true;
+        }
+        /// <summary>
+        /// Analyses the landing plate and creates the stairs; Run calls it once the licence gives permission
+        /// </summary>
+        internal void BuildStairs(List<InputDefinition> Input)
+        {
+            OperationCommand = new SetPlane(TSModel);
+            //combo boxes will return valid values, reflecting the selected options
+            //otherwise they will be set to default index
+            if (TSData.bottomComboBoxIndex != cs_net_lib.Constants.DEF)
+                bfStyleIndex = TSData.bottomComboBoxIndex;
+            else
+                TSData.bottomComboBoxIndex = 0;
+            if (TSData.topComboBoxIndex != cs_net_lib.Constants.DEF)
+                tfStyleIndex = TSData.topComboBoxIndex;
+            else
+                TSData.topComboBoxIndex = 0;
+            //getting input values
+            bottomLevel = TSData.bottomBoxValue;
+            topLevel = TSData.topBoxValue;
+            if (TSData.bottomOffsetBoxValue != cs_net_lib.Constants.DEF)
+                firstStepOff = TSData.bottomOffsetBoxValue;
+            if (TSData.topOffsetBoxValue != cs_net_lib.Constants.DEF)
+                lastStepOff = TSData.topOffsetBoxValue;
+            if (TSData.topBoxValue != cs_net_lib.Constants.DEF)
+                topRise = TSData.topBoxValue;
+            if (TSData.stepLevelBoxValue != cs_net_lib.Constants.DEF)
+                stepLevel = TSData.stepLevelBoxValue;
+            if (TSData.firstStepBoxValue != cs_net_lib.Constants.DEF)
+                firstStepHeight = TSData.firstStepBoxValue;
+            if (TSData.lastStepBoxValue != cs_net_lib.Constants.DEF)
+                lastStepHeight = TSData.lastStepBoxValue;
+            if (TSData.depthBoxValue != cs_net_lib.Constants.DEF)
+                lowestZ = TSData.depthBoxValue;
+            pMatItem = new MaterialItem();
+            partMatItem = new MaterialItem();
+            if (TSData.materialBoxString != cs_net_lib.Constants.DEF_STR)
+                pMatItem.Select(TSData.materialBoxString);
+            else pMatItem.Select(StringResolver.LookupString(8863));
+            if (TSData.antiSMatBoxValue != cs_net_lib.Constants.DEF_STR)
+                partMatItem.Select(TSData.antiSMatBoxValue);
+            else partMatItem.Select(StringResolver.LookupString(78));
+            MPlate = TSModel.SelectModelObject(Input[0].GetInput() as Identifier) as ContourPlate;
+            PlatStrtPnt = (Input[1].GetInput() as ArrayList)[0] as Point;
+            PlatEndPnt = (Input[1].GetInput() as ArrayList)[1] as Point;
+            TransformationPlane localTransp = TSModel.GetWorkPlaneHandler().GetCurrentTransformationPlane();
+            var globalStrtPnt = localTransp.TransformationMatrixToGlobal.Transform(PlatStrtPnt);
+            var globalEndPnt = localTransp.TransformationMatrixToGlobal.Transform(PlatEndPnt);
+            // Gap between the local and global Z of the picked point; it is added to the form
+            // levels, which are absolute, to bring them into the current work plane.
+            double strtPntOffDiff = PlatStrtPnt.Z - globalStrtPnt.Z;
+            double endPntOffDiff = PlatEndPnt.Z - globalEndPnt.Z;
+            // stepper floor style flag
+            switch (bfStyleIndex)
             {
-                OperationCommand = new SetPlane(TSModel);
-                //combo boxes will return valid values, reflecting the selected options
-                //otherwise they will be set to default index
-                if (TSData.bottomComboBoxIndex != cs_net_lib.Constants.DEF)
-                    bfStyleIndex = TSData.bottomComboBoxIndex;
+                case 0:
+                    sPlatZ = PlatStrtPnt.Z;
+                    break;
+                case 1:
+                    sPlatZ = bottomLevel + strtPntOffDiff;
+                    break;
+            }
+            ArrayList otherPts = Input[1].GetInput() as ArrayList;
+            // Points are read in pairs from index 2; an unpaired trailing point is ignored.
+            for (int i = 2; i < otherPts.Count - 1; i += 2)
+            {
+                ArrayList tempAL = new ArrayList();
+                tempAL.Add(otherPts[i] as Point);
+                tempAL.Add(otherPts[i + 1] as Point);
+                OtherPts.Add(tempAL);
+            }
+            // Style 0 takes the picked end point, 1 the absolute top level, 2 a rise above the
+            // bottom, 3 a level derived from the fixed step level.
+            switch (tfStyleIndex)
+            {
+                case 0:
+                    ePlatZ = PlatEndPnt.Z;
+                    break;
+                case 1:
+                    ePlatZ = topLevel + endPntOffDiff;
+                    break;
+                case 2:
+                    ePlatZ = sPlatZ + topRise;
+                    break;
+                case 3:
+                    ePlatZ = sPlatZ + (stepLevel * OtherPts.Count - 1d);
+                    break;
+            }
+            // The working system starts at the first contour point of the landing plate and
+            // takes the axes of the plate's own system.
+            CoordinateSystem cs = new CoordinateSystem();
+            cs.Origin = MPlate.Contour.ContourPoints[0] as Point;
+            cs.AxisX = MPlate.GetCoordinateSystem().AxisX;
+            cs.AxisY = MPlate.GetCoordinateSystem().AxisY;
+            SetPlane sp = new SetPlane(TSModel);
+            sp.Add(new Point[] { PlatStrtPnt, PlatEndPnt });
+            sp.Begin(MPlate.GetCoordinateSystem());
+            // When the end point lies below the start point in the plate's system, X is
+            // reversed.
+            if (PlatEndPnt.Z < PlatStrtPnt.Z)
+            {
+                cs.AxisX = new Vector(-cs.AxisX.X, -cs.AxisX.Y, -cs.AxisX.Z);
+            }
+            // Each Begin here is paired with an End; OperationCommand stays open until the end
+            // of Run.
+            sp.End();
+            OperationCommand.Add(new Point[] { PlatStrtPnt, PlatEndPnt });
+            OperationCommand.Add(OtherPts);
+            OperationCommand.Begin(cs);
+            // Getting the crossing points of the step lines with the plate
+            ArrayList allPointsAL = GetCrossingPoints(OtherPts);
+            ArrayList hutePointAL = new ArrayList();
+            cs_net_lib.Intersect.PlaneSolidIntersect planeIntersect = new cs_net_lib.Intersect.PlaneSolidIntersect(TSModel);
+            Point planeOrigin = new Point(0d, 0d, 0d);
+            Point planeX = new Point(100d, 0d, 0d);
+            Point planeY = new Point(0d, 100d, 0d);
+            // Cuts the plate with the plane through the local origin spanned by X and Y; item
+            // 0 of the result is taken as the outline points.
+            ArrayList huteSol = planeIntersect.PlaneIntersect(MPlate, planeOrigin, planeX, planeY, Tekla.Structures.Model.Solid.SolidCreationTypeEnum.FITTED);
+            if ((huteSol[0] as ArrayList).Count > 0)
+                hutePointAL.AddRange(huteSol[0] as ArrayList);
+            // All outline points are set to the negative of the plate's lowest Z, whatever the
+            // sign of that Z.
+            double bottomZ = -Math.Abs(MPlate.GetSolid().MinimumPoint.Z);
+            for (int i = 0; i < hutePointAL.Count; i++)
+            {
+                (hutePointAL[i] as Point).Z = bottomZ;
+            }
+            ArrayList hutePointsRet = new ArrayList();
+            // Keeps only the real corners: a point within 2 units of the line through its two
+            // neighbours is dropped. The first point is tested against the second and the last
+            // point, so at least two points are needed.
+            for (int i = 0; i < hutePointAL.Count; i++)
+            {
+                LineSegment tempHuteLine = new LineSegment();
+                if (i == 0)
+                    tempHuteLine = new LineSegment(hutePointAL[i + 1] as Point, hutePointAL[hutePointAL.Count - 1] as Point);
+                else if (i == hutePointAL.Count - 1)
+                {
+                    // For the last point, the first kept corner serves as its neighbour, since
+                    // the first raw point may have been dropped.
+                    if (hutePointsRet.Count > 0)
+                        tempHuteLine = new LineSegment(hutePointsRet[0] as Point, hutePointAL[hutePointAL.Count - 2] as Point);
+                    else
+                        tempHuteLine = new LineSegment(hutePointAL[0] as Point, hutePointAL[hutePointAL.Count - 2] as Point);
+                }
                 else
-                    TSData.bottomComboBoxIndex = 0;
-                if (TSData.topComboBoxIndex != cs_net_lib.Constants.DEF)
-                    tfStyleIndex = TSData.topComboBoxIndex;
+                    tempHuteLine = new LineSegment(hutePointAL[i + 1] as Point, hutePointAL[i - 1] as Point);
+                if (cs_net_lib.Compare.LT(Distance.PointToLineSegment(hutePointAL[i] as Point, tempHuteLine), 2))
+                {
+                    continue;
+                }
+                hutePointsRet.Add(hutePointAL[i] as Point);
+            }
+            // The same kept corners start both lists; ptsRT is used up later as corners are
+            // assigned to edges.
+            ptsLT.AddRange(hutePointsRet);
+            ptsRT.AddRange(hutePointsRet);
+            // Closed outline in plan: segment i runs from corner i to corner i+1, and the last
+            // one closes back to corner 0. plateLT stays whole for look-ups, while plateRT
+            // loses edges as they are used.
+            for (int i = 0; i < hutePointsRet.Count; i++)
+            {
+                if (i < hutePointsRet.Count - 1)
+                    plateLT.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[i + 1] as Point).X, (hutePointsRet[i + 1] as Point).Y)));
                 else
-                    TSData.topComboBoxIndex = 0;
-                //getting input values
-                bottomLevel = TSData.bottomBoxValue;
-                topLevel = TSData.topBoxValue;
-                if (TSData.bottomOffsetBoxValue != cs_net_lib.Constants.DEF)
-                    firstStepOff = TSData.bottomOffsetBoxValue;
-                if (TSData.topOffsetBoxValue != cs_net_lib.Constants.DEF)
-                    lastStepOff = TSData.topOffsetBoxValue;
-                if (TSData.topBoxValue != cs_net_lib.Constants.DEF)
-                    topRise = TSData.topBoxValue;
-                if (TSData.stepLevelBoxValue != cs_net_lib.Constants.DEF)
-                    stepLevel = TSData.stepLevelBoxValue;
-                if (TSData.firstStepBoxValue != cs_net_lib.Constants.DEF)
-                    firstStepHeight = TSData.firstStepBoxValue;
-                if (TSData.lastStepBoxValue != cs_net_lib.Constants.DEF)
-                    lastStepHeight = TSData.lastStepBoxValue;
-                if (TSData.depthBoxValue != cs_net_lib.Constants.DEF)
-                    lowestZ = TSData.depthBoxValue;
-                pMatItem = new MaterialItem();
-                partMatItem = new MaterialItem();
-                if (TSData.materialBoxString != cs_net_lib.Constants.DEF_STR)
-                    pMatItem.Select(TSData.materialBoxString);
-                else pMatItem.Select(StringResolver.LookupString(8863));
-                if (TSData.antiSMatBoxValue != cs_net_lib.Constants.DEF_STR)
-                    partMatItem.Select(TSData.antiSMatBoxValue);
-                else partMatItem.Select(StringResolver.LookupString(78));
-                MPlate = TSModel.SelectModelObject(Input[0].GetInput() as Identifier) as ContourPlate;
-                PlatStrtPnt = (Input[1].GetInput() as ArrayList)[0] as Point;
-                PlatEndPnt = (Input[1].GetInput() as ArrayList)[1] as Point;
-                TransformationPlane localTransp = TSModel.GetWorkPlaneHandler().GetCurrentTransformationPlane();
-                var globalStrtPnt = localTransp.TransformationMatrixToGlobal.Transform(PlatStrtPnt);
-                var globalEndPnt = localTransp.TransformationMatrixToGlobal.Transform(PlatEndPnt);
-                // Gap between the local and global Z of the picked point; it is added to the form
-                // levels, which are absolute, to bring them into the current work plane.
-                double strtPntOffDiff = PlatStrtPnt.Z - globalStrtPnt.Z;
-                double endPntOffDiff = PlatEndPnt.Z - globalEndPnt.Z;
-                // stepper floor style flag
-                switch (bfStyleIndex)
+                    plateLT.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[0] as Point).X, (hutePointsRet[0] as Point).Y)));
+            }
+            for (int i = 0; i < hutePointsRet.Count; i++)
+            {
+                if (i < hutePointsRet.Count - 1)
+                    plateRT.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[i + 1] as Point).X, (hutePointsRet[i + 1] as Point).Y)));
+                else
+                    plateRT.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[0] as Point).X, (hutePointsRet[0] as Point).Y)));
+            }
+            // the first step line lies on the plate edge that is left out of the contour
+            if (FindRemainingSegmentIndex((allPointsAL[0] as ArrayList)[0] as Point) >= 0 && FindRemainingSegmentIndex((allPointsAL[0] as ArrayList)[1] as Point) >= 0)
+            {
+                LineSegment tempRefLine = new LineSegment();
+                Point otherRefPntP1 = (allPointsAL[0] as ArrayList)[0] as Point;
+                Point otherRefPntP2 = (allPointsAL[0] as ArrayList)[1] as Point;
+                LineSegment leftRefLine = plateLT[FindRemainingSegmentIndex(otherRefPntP1)] as LineSegment;
+                LineSegment rightRefLine = plateLT[FindRemainingSegmentIndex(otherRefPntP2)] as LineSegment;
+                // bool is set to true since we need to search for either left or right line segments
+                bool searchRefLine = true;
+                // An edge holding both ends, within the 2-unit tolerance used throughout, is
+                // the edge the first step line runs along.
+                if (cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(otherRefPntP1.X, otherRefPntP1.Y), leftRefLine), 2) && cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(otherRefPntP2.X, otherRefPntP2.Y), leftRefLine), 2))
                 {
-                    case 0:
-                        sPlatZ = PlatStrtPnt.Z;
-                        break;
-                    case 1:
-                        sPlatZ = bottomLevel + strtPntOffDiff;
-                        break;
+                    tempRefLine = leftRefLine;
+                    searchRefLine = false;
                 }
-                ArrayList otherPts = Input[1].GetInput() as ArrayList;
-                // Points are read in pairs from index 2; an unpaired trailing point is ignored.
-                for (int i = 2; i < otherPts.Count - 1; i += 2)
+                if (cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(otherRefPntP1.X, otherRefPntP1.Y), rightRefLine), 2) && cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(otherRefPntP2.X, otherRefPntP2.Y), rightRefLine), 2))
                 {
-                    ArrayList tempAL = new ArrayList();
-                    tempAL.Add(otherPts[i] as Point);
-                    tempAL.Add(otherPts[i + 1] as Point);
-                    OtherPts.Add(tempAL);
+                    tempRefLine = rightRefLine;
+                    searchRefLine = false;
                 }
-                // Style 0 takes the picked end point, 1 the absolute top level, 2 a rise above the
-                // bottom, 3 a level derived from the fixed step level.
-                switch (tfStyleIndex)
+                // When neither end edge holds the whole line, it is looked for among the edges
+                // that touch both; with two candidates, the one with the smaller summed
+                // distance to the two ends wins.
+                if (searchRefLine == true)
                 {
-                    case 0:
-                        ePlatZ = PlatEndPnt.Z;
-                        break;
-                    case 1:
-                        ePlatZ = topLevel + endPntOffDiff;
-                        break;
-                    case 2:
-                        ePlatZ = sPlatZ + topRise;
-                        break;
-                    case 3:
-                        ePlatZ = sPlatZ + (stepLevel * OtherPts.Count - 1d);
-                        break;
-                }
-                // The working system starts at the first contour point of the landing plate and
-                // takes the axes of the plate's own system.
-                CoordinateSystem cs = new CoordinateSystem();
-                cs.Origin = MPlate.Contour.ContourPoints[0] as Point;
-                cs.AxisX = MPlate.GetCoordinateSystem().AxisX;
-                cs.AxisY = MPlate.GetCoordinateSystem().AxisY;
-                SetPlane sp = new SetPlane(TSModel);
-                sp.Add(new Point[] { PlatStrtPnt, PlatEndPnt });
-                sp.Begin(MPlate.GetCoordinateSystem());
-                // When the end point lies below the start point in the plate's system, X is
-                // reversed.
-                if (PlatEndPnt.Z < PlatStrtPnt.Z)
-                {
-                    cs.AxisX = new Vector(-cs.AxisX.X, -cs.AxisX.Y, -cs.AxisX.Z);
-                }
-                // Each Begin here is paired with an End; OperationCommand stays open until the end
-                // of Run.
-                sp.End();
-                OperationCommand.Add(new Point[] { PlatStrtPnt, PlatEndPnt });
-                OperationCommand.Add(OtherPts);
-                OperationCommand.Begin(cs);
-                // Getting the crossing points of the step lines with the plate
-                ArrayList allPointsAL = GetCrossingPoints(OtherPts);
-                ArrayList hutePointAL = new ArrayList();
-                cs_net_lib.Intersect.PlaneSolidIntersect planeIntersect = new cs_net_lib.Intersect.PlaneSolidIntersect(TSModel);
-                Point planeOrigin = new Point(0d, 0d, 0d);
-                Point planeX = new Point(100d, 0d, 0d);
-                Point planeY = new Point(0d, 100d, 0d);
-                // Cuts the plate with the plane through the local origin spanned by X and Y; item
-                // 0 of the result is taken as the outline points.
-                ArrayList huteSol = planeIntersect.PlaneIntersect(MPlate, planeOrigin, planeX, planeY, Tekla.Structures.Model.Solid.SolidCreationTypeEnum.FITTED);
-                if ((huteSol[0] as ArrayList).Count > 0)
-                    hutePointAL.AddRange(huteSol[0] as ArrayList);
-                // All outline points are set to the negative of the plate's lowest Z, whatever the
-                // sign of that Z.
-                double bottomZ = -Math.Abs(MPlate.GetSolid().MinimumPoint.Z);
-                for (int i = 0; i < hutePointAL.Count; i++)
-                {
-                    (hutePointAL[i] as Point).Z = bottomZ;
-                }
-                ArrayList hutePointsRet = new ArrayList();
-                // Keeps only the real corners: a point within 2 units of the line through its two
-                // neighbours is dropped. The first point is tested against the second and the last
-                // point, so at least two points are needed.
-                for (int i = 0; i < hutePointAL.Count; i++)
-                {
-                    LineSegment tempHuteLine = new LineSegment();
-                    if (i == 0)
-                        tempHuteLine = new LineSegment(hutePointAL[i + 1] as Point, hutePointAL[hutePointAL.Count - 1] as Point);
-                    else if (i == hutePointAL.Count - 1)
+                    if (GetConnectingSegments(leftRefLine, rightRefLine).Count == 1)
                     {
-                        // For the last point, the first kept corner serves as its neighbour, since
-                        // the first raw point may have been dropped.
-                        if (hutePointsRet.Count > 0)
-                            tempHuteLine = new LineSegment(hutePointsRet[0] as Point, hutePointAL[hutePointAL.Count - 2] as Point);
+                        tempRefLine = plateLT[(int)GetConnectingSegments(leftRefLine, rightRefLine)[0]] as LineSegment;
+                        searchRefLine = false;
+                    }
+                    if (GetConnectingSegments(leftRefLine, rightRefLine).Count == 2)
+                    {
+                        ArrayList indexAL = GetConnectingSegments(leftRefLine, rightRefLine);
+                        if (Distance.PointToLineSegment(otherRefPntP1, plateLT[(int)indexAL[0]] as LineSegment) + Distance.PointToLineSegment(otherRefPntP2, plateLT[(int)indexAL[0]] as LineSegment) < Distance.PointToLineSegment(otherRefPntP1, plateLT[(int)indexAL[1]] as LineSegment) + Distance.PointToLineSegment(otherRefPntP2, plateLT[(int)indexAL[1]] as LineSegment))
+                            tempRefLine = plateLT[(int)indexAL[0]] as LineSegment;
                         else
-                            tempHuteLine = new LineSegment(hutePointAL[0] as Point, hutePointAL[hutePointAL.Count - 2] as Point);
+                            tempRefLine = plateLT[(int)indexAL[1]] as LineSegment;
+                        searchRefLine = false;
                     }
-                    else
-                        tempHuteLine = new LineSegment(hutePointAL[i + 1] as Point, hutePointAL[i - 1] as Point);
-                    if (cs_net_lib.Compare.LT(Distance.PointToLineSegment(hutePointAL[i] as Point, tempHuteLine), 2))
-                    {
-                        continue;
-                    }
-                    hutePointsRet.Add(hutePointAL[i] as Point);
                 }
-                // The same kept corners start both lists; ptsRT is used up later as corners are
-                // assigned to edges.
-                ptsLT.AddRange(hutePointsRet);
-                ptsRT.AddRange(hutePointsRet);
-                // Closed outline in plan: segment i runs from corner i to corner i+1, and the last
-                // one closes back to corner 0. plateLT stays whole for look-ups, while plateRT
-                // loses edges as they are used.
-                for (int i = 0; i < hutePointsRet.Count; i++)
+                // The first step's edge is taken out of the remaining edges and its ends are
+                // kept in ptStTmp1 and ptStTmp2. Those ends later decide which end of a side
+                // edge counts as the far corner.
+                if (!searchRefLine && FindSegment(tempRefLine, plateRT) >= 0)
                 {
-                    if (i < hutePointsRet.Count - 1)
-                        plateLT.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[i + 1] as Point).X, (hutePointsRet[i + 1] as Point).Y)));
-                    else
-                        plateLT.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[0] as Point).X, (hutePointsRet[0] as Point).Y)));
+                    plateRT.RemoveAt(FindSegment(tempRefLine, plateRT));
+                    if (FindPointIndex(ptsRT, tempRefLine.Point1) >= 0)
+                    {
+                        ptsRT.RemoveAt(FindPointIndex(ptsRT, tempRefLine.Point1));
+                        ptStTmp1 = new Point(tempRefLine.Point1.X, tempRefLine.Point1.Y);
+                    }
+                    if (FindPointIndex(ptsRT, tempRefLine.Point2) >= 0)
+                    {
+                        ptsRT.RemoveAt(FindPointIndex(ptsRT, tempRefLine.Point2));
+                        ptStTmp2 = new Point(tempRefLine.Point2.X, tempRefLine.Point2.Y);
+                    }
                 }
+            }
+            // Nothing is built when any step line produced no crossing points.
+            bool doubleNull = true;
+            foreach (ArrayList item in allPointsAL)
+            {
+                if (item.Count == 0)
+                    doubleNull = false;
+            }
+            if (doubleNull)
+            {
+                // Get the stepping amount minus the top and last step
+                stepQty = allPointsAL.Count - 2;
+                if (TSData.topComboBoxIndex == 3)
+                    stepHeight = stepLevel;
+                else if (TSData.firstStepBoxValue == cs_net_lib.Constants.DEF && TSData.lastStepBoxValue == cs_net_lib.Constants.DEF)
+                    stepHeight = Math.Abs(ePlatZ - sPlatZ - firstStepOff - lastStepOff) / stepQty;
+                else
+                {
+                    // Each given first or last height takes one step out of the even split.
+                    // Example: rise 3000 with first and last both 150 gives (3000-300)/(10-2)
+                    // = 337.5.
+                    int tempStepQty = 0;
+                    if (TSData.firstStepBoxValue != cs_net_lib.Constants.DEF)
+                        tempStepQty++;
+                    if (TSData.lastStepBoxValue != cs_net_lib.Constants.DEF)
+                        tempStepQty++;
+                    stepHeight = Math.Abs(ePlatZ - sPlatZ - firstStepOff - lastStepOff - firstStepHeight - lastStepHeight) / (stepQty - tempStepQty);
+                }
+                // The levels are written into the crossing point lists in place, so
+                // allPointsAL and pointCollect1 hold the same lists.
+                ArrayList pointCollect1 = SetStepLevels(allPointsAL);
+                ptCollTmp = pointCollect1;
+                // This walk removes edges from plateRT, which is why plateRT is rebuilt in
+                // full just below.
+                ArrayList localTempLT = GetBoundarySegments(pointCollect1);
+                if (FindSegment(new LineSegment(new Point(((pointCollect1[0] as ArrayList)[0] as Point).X, ((pointCollect1[0] as ArrayList)[0] as Point).Y), new Point(((pointCollect1[0] as ArrayList)[1] as Point).X, ((pointCollect1[0] as ArrayList)[1] as Point).Y)), plateRT) >= 0)
+                    plateRT.RemoveAt(FindSegment(new LineSegment(new Point(((pointCollect1[0] as ArrayList)[0] as Point).X, ((pointCollect1[0] as ArrayList)[0] as Point).Y), new Point(((pointCollect1[0] as ArrayList)[1] as Point).X, ((pointCollect1[0] as ArrayList)[1] as Point).Y)), plateRT));
+                plateRT = new ArrayList();
                 for (int i = 0; i < hutePointsRet.Count; i++)
                 {
                     if (i < hutePointsRet.Count - 1)
@@ -408,156 +519,50 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                     else
                         plateRT.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[0] as Point).X, (hutePointsRet[0] as Point).Y)));
                 }
-                // the first step line lies on the plate edge that is left out of the contour
-                if (FindRemainingSegmentIndex((allPointsAL[0] as ArrayList)[0] as Point) >= 0 && FindRemainingSegmentIndex((allPointsAL[0] as ArrayList)[1] as Point) >= 0)
+                // The end of each line that lies on the walked boundary becomes item 0.
+                ArrayList huteLT = OrderStepLines(pointCollect1, localTempLT);
+                bool tempBool1 = false;
+                Point ptLT = (huteLT[0] as ArrayList)[0] as Point;
+                Point ptRT = (huteLT[1] as ArrayList)[0] as Point;
+                Point refPoint = (huteLT[0] as ArrayList)[1] as Point;
+                SetPlane comLeftHuteHLine = new SetPlane(TSModel);
+                Vector dirVector = new Vector(ptRT - ptLT);
+                // Local system along the first step line. The third axis is the in-plan
+                // normal, so the sign of refPoint.Y tells which side the first line's other
+                // end lies on.
+                CoordinateSystem csHuteline = new CoordinateSystem(ptLT, dirVector, new Vector(dirVector.Y, -dirVector.X, 0));
+                comLeftHuteHLine.Add(new Point[] { ptLT, ptRT, refPoint });
+                comLeftHuteHLine.Begin(csHuteline);
+                if (refPoint.Y < ptLT.Y)
                 {
-                    LineSegment tempRefLine = new LineSegment();
-                    Point otherRefPntP1 = (allPointsAL[0] as ArrayList)[0] as Point;
-                    Point otherRefPntP2 = (allPointsAL[0] as ArrayList)[1] as Point;
-                    LineSegment leftRefLine = plateLT[FindRemainingSegmentIndex(otherRefPntP1)] as LineSegment;
-                    LineSegment rightRefLine = plateLT[FindRemainingSegmentIndex(otherRefPntP2)] as LineSegment;
-                    // bool is set to true since we need to search for either left or right line segments
-                    bool searchRefLine = true;
-                    // An edge holding both ends, within the 2-unit tolerance used throughout, is
-                    // the edge the first step line runs along.
-                    if (cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(otherRefPntP1.X, otherRefPntP1.Y), leftRefLine), 2) && cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(otherRefPntP2.X, otherRefPntP2.Y), leftRefLine), 2))
+                    tempBool1 = true;
+                }
+                comLeftHuteHLine.End();
+                // When the other end lies on the negative side, both ends of every line are
+                // swapped so that all lines run the same way.
+                if (tempBool1)
+                {
+                    for (int i = 0; i < huteLT.Count; i++)
                     {
-                        tempRefLine = leftRefLine;
-                        searchRefLine = false;
-                    }
-                    if (cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(otherRefPntP1.X, otherRefPntP1.Y), rightRefLine), 2) && cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(otherRefPntP2.X, otherRefPntP2.Y), rightRefLine), 2))
-                    {
-                        tempRefLine = rightRefLine;
-                        searchRefLine = false;
-                    }
-                    // When neither end edge holds the whole line, it is looked for among the edges
-                    // that touch both; with two candidates, the one with the smaller summed
-                    // distance to the two ends wins.
-                    if (searchRefLine == true)
-                    {
-                        if (GetConnectingSegments(leftRefLine, rightRefLine).Count == 1)
-                        {
-                            tempRefLine = plateLT[(int)GetConnectingSegments(leftRefLine, rightRefLine)[0]] as LineSegment;
-                            searchRefLine = false;
-                        }
-                        if (GetConnectingSegments(leftRefLine, rightRefLine).Count == 2)
-                        {
-                            ArrayList indexAL = GetConnectingSegments(leftRefLine, rightRefLine);
-                            if (Distance.PointToLineSegment(otherRefPntP1, plateLT[(int)indexAL[0]] as LineSegment) + Distance.PointToLineSegment(otherRefPntP2, plateLT[(int)indexAL[0]] as LineSegment) < Distance.PointToLineSegment(otherRefPntP1, plateLT[(int)indexAL[1]] as LineSegment) + Distance.PointToLineSegment(otherRefPntP2, plateLT[(int)indexAL[1]] as LineSegment))
-                                tempRefLine = plateLT[(int)indexAL[0]] as LineSegment;
-                            else
-                                tempRefLine = plateLT[(int)indexAL[1]] as LineSegment;
-                            searchRefLine = false;
-                        }
-                    }
-                    // The first step's edge is taken out of the remaining edges and its ends are
-                    // kept in ptStTmp1 and ptStTmp2. Those ends later decide which end of a side
-                    // edge counts as the far corner.
-                    if (!searchRefLine && FindSegment(tempRefLine, plateRT) >= 0)
-                    {
-                        plateRT.RemoveAt(FindSegment(tempRefLine, plateRT));
-                        if (FindPointIndex(ptsRT, tempRefLine.Point1) >= 0)
-                        {
-                            ptsRT.RemoveAt(FindPointIndex(ptsRT, tempRefLine.Point1));
-                            ptStTmp1 = new Point(tempRefLine.Point1.X, tempRefLine.Point1.Y);
-                        }
-                        if (FindPointIndex(ptsRT, tempRefLine.Point2) >= 0)
-                        {
-                            ptsRT.RemoveAt(FindPointIndex(ptsRT, tempRefLine.Point2));
-                            ptStTmp2 = new Point(tempRefLine.Point2.X, tempRefLine.Point2.Y);
-                        }
+                        Point tempPoint1 = (huteLT[i] as ArrayList)[0] as Point;
+                        Point tempPoint2 = (huteLT[i] as ArrayList)[1] as Point;
+                        (huteLT[i] as ArrayList)[0] = tempPoint2;
+                        (huteLT[i] as ArrayList)[1] = tempPoint1;
                     }
                 }
-                // Nothing is built when any step line produced no crossing points.
-                bool doubleNull = true;
-                foreach (ArrayList item in allPointsAL)
-                {
-                    if (item.Count == 0)
-                        doubleNull = false;
-                }
-                if (doubleNull)
-                {
-                    // Get the stepping amount minus the top and last step
-                    stepQty = allPointsAL.Count - 2;
-                    if (TSData.topComboBoxIndex == 3)
-                        stepHeight = stepLevel;
-                    else if (TSData.firstStepBoxValue == cs_net_lib.Constants.DEF && TSData.lastStepBoxValue == cs_net_lib.Constants.DEF)
-                        stepHeight = Math.Abs(ePlatZ - sPlatZ - firstStepOff - lastStepOff) / stepQty;
-                    else
-                    {
-                        // Each given first or last height takes one step out of the even split.
-                        // Example: rise 3000 with first and last both 150 gives (3000-300)/(10-2)
-                        // = 337.5.
-                        int tempStepQty = 0;
-                        if (TSData.firstStepBoxValue != cs_net_lib.Constants.DEF)
-                            tempStepQty++;
-                        if (TSData.lastStepBoxValue != cs_net_lib.Constants.DEF)
-                            tempStepQty++;
-                        stepHeight = Math.Abs(ePlatZ - sPlatZ - firstStepOff - lastStepOff - firstStepHeight - lastStepHeight) / (stepQty - tempStepQty);
-                    }
-                    // The levels are written into the crossing point lists in place, so
-                    // allPointsAL and pointCollect1 hold the same lists.
-                    ArrayList pointCollect1 = SetStepLevels(allPointsAL);
-                    ptCollTmp = pointCollect1;
-                    // This walk removes edges from plateRT, which is why plateRT is rebuilt in
-                    // full just below.
-                    ArrayList localTempLT = GetBoundarySegments(pointCollect1);
-                    if (FindSegment(new LineSegment(new Point(((pointCollect1[0] as ArrayList)[0] as Point).X, ((pointCollect1[0] as ArrayList)[0] as Point).Y), new Point(((pointCollect1[0] as ArrayList)[1] as Point).X, ((pointCollect1[0] as ArrayList)[1] as Point).Y)), plateRT) >= 0)
-                        plateRT.RemoveAt(FindSegment(new LineSegment(new Point(((pointCollect1[0] as ArrayList)[0] as Point).X, ((pointCollect1[0] as ArrayList)[0] as Point).Y), new Point(((pointCollect1[0] as ArrayList)[1] as Point).X, ((pointCollect1[0] as ArrayList)[1] as Point).Y)), plateRT));
-                    plateRT = new ArrayList();
-                    for (int i = 0; i < hutePointsRet.Count; i++)
-                    {
-                        if (i < hutePointsRet.Count - 1)
-                            plateRT.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[i + 1] as Point).X, (hutePointsRet[i + 1] as Point).Y)));
-                        else
-                            plateRT.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[0] as Point).X, (hutePointsRet[0] as Point).Y)));
-                    }
-                    // The end of each line that lies on the walked boundary becomes item 0.
-                    ArrayList huteLT = OrderStepLines(pointCollect1, localTempLT);
-                    bool tempBool1 = false;
-                    Point ptLT = (huteLT[0] as ArrayList)[0] as Point;
-                    Point ptRT = (huteLT[1] as ArrayList)[0] as Point;
-                    Point refPoint = (huteLT[0] as ArrayList)[1] as Point;
-                    SetPlane comLeftHuteHLine = new SetPlane(TSModel);
-                    Vector dirVector = new Vector(ptRT - ptLT);
-                    // Local system along the first step line. The third axis is the in-plan
-                    // normal, so the sign of refPoint.Y tells which side the first line's other
-                    // end lies on.
-                    CoordinateSystem csHuteline = new CoordinateSystem(ptLT, dirVector, new Vector(dirVector.Y, -dirVector.X, 0));
-                    comLeftHuteHLine.Add(new Point[] { ptLT, ptRT, refPoint });
-                    comLeftHuteHLine.Begin(csHuteline);
-                    if (refPoint.Y < ptLT.Y)
-                    {
-                        tempBool1 = true;
-                    }
-                    comLeftHuteHLine.End();
-                    // When the other end lies on the negative side, both ends of every line are
-                    // swapped so that all lines run the same way.
-                    if (tempBool1)
-                    {
-                        for (int i = 0; i < huteLT.Count; i++)
-                        {
-                            Point tempPoint1 = (huteLT[i] as ArrayList)[0] as Point;
-                            Point tempPoint2 = (huteLT[i] as ArrayList)[1] as Point;
-                            (huteLT[i] as ArrayList)[0] = tempPoint2;
-                            (huteLT[i] as ArrayList)[1] = tempPoint1;
-                        }
-                    }
-                    // Edges of the left side
-                    HuteLT = BuildEdgeSegments(huteLT, 0, ref ptsRT);
-                    // Must run before ExtendSingleSegments, which only touches lists that still
-                    // hold a single segment.
-                    horHuteLT = SplitAtCorners(ref HuteLT, hutePointsRet);
-                    ExtendSingleSegments(ref HuteLT);
-                    // Edges of the right side
-                    HuteRT = BuildEdgeSegments(huteLT, 1, ref ptsRT);
-                    horHuteRT = SplitAtCorners(ref HuteRT, hutePointsRet);
-                    ExtendSingleSegments(ref HuteRT);
-                    CreateSteps(huteLT, MPlate);
-                }
-                OperationCommand.End();
+                // Edges of the left side
+                HuteLT = BuildEdgeSegments(huteLT, 0, ref ptsRT);
+                // Must run before ExtendSingleSegments, which only touches lists that still
+                // hold a single segment.
+                horHuteLT = SplitAtCorners(ref HuteLT, hutePointsRet);
+                ExtendSingleSegments(ref HuteLT);
+                // Edges of the right side
+                HuteRT = BuildEdgeSegments(huteLT, 1, ref ptsRT);
+                horHuteRT = SplitAtCorners(ref HuteRT, hutePointsRet);
+                ExtendSingleSegments(ref HuteRT);
+                CreateSteps(huteLT, MPlate);
             }
-            return true;
+            OperationCommand.End();
         }
         #region Private methods
         /// <summary>
@@ -1489,7 +1494,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
             if (IsDefaultValue(TSData.CastPLPartNr))
                 TSData.CastPLPartNr = 0;
             if (IsDefaultValue(TSData.CastPLStNr))
-                TSData.CastPLPartNr = 0;
+                TSData.CastPLStNr = 0;
             if (IsDefaultValue(TSData.CastPLMaterial))
                 TSData.CastPLMaterial = StringResolver.LookupString(8568);
             if (IsDefaultValue(TSData.CastPLName))
@@ -2291,10 +2296,10 @@ namespace CS_Spiral_concrete_stairs_Net_m006
             internal List<List<Point>> Contours { get; private set; }
             internal enum StepPosition
             {
-                Left = 0,
-                Right = 1,
-                Top = 2,
-                Bottom = 3,
+                first,
+                second,
+                middle,
+                top,
             }
         }
         /// <summary>

@@ -19,6 +19,8 @@ using Tekla.Structures.Dialog.UIControls;
 
 // Tools
 using cs_net_lib;
+using Model = Tekla.Structures.Model.Model;
+using ImageList = System.Windows.Forms.ImageList;
 
 namespace CS_Spiral_concrete_stairs_Net_m006
 {
