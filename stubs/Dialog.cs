@@ -9,12 +9,15 @@ using System.Reflection;
 using System.Windows.Forms;
 using Tekla.Structures.Plugins;
 
+// Imported by the dialog but none of its types is used; a namespace needs a type to exist.
 namespace Tekla.Structures.Datatype
 {
+    internal static class NamespaceMarker { }
 }
 
 namespace Tekla.Structures.Filtering.Categories
 {
+    internal static class NamespaceMarker { }
 }
 
 namespace Tekla.Structures.Dialog
