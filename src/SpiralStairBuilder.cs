@@ -750,6 +750,7 @@ class SpiralStairBuilder
         astepplane.Add(plycontourout);
         astepplane.Begin(olist[0].Plate.GetCoordinateSystem());
         (inneroffset.Points[0] as T3D.Point).Z = -(data.stairsBottomOffset - 1);
+        (outeroffset.Points[0] as T3D.Point).Z = -(data.stairsBottomOffset - 1);
         astepplane.End();
 
         List<List<T3D.Point>> outertop = new List<List<T3D.Point>>();

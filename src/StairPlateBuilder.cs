@@ -138,6 +138,7 @@ internal class StairPlateBuilder
                 assembly.Add(plates[i]);
             }
 
+            assembly.Add(bottomPlate);
             assembly.Add(topPlate);
 
             for (var i = 0; i < bottomContourPlates.Count; i++)

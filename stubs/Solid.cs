@@ -273,19 +273,24 @@ namespace Tekla.Structures.Model
             while (idx.Count > 3)
             {
                 bool clipped = false;
+                // Ears first: a vertex in line with its neighbours (in plan) may still differ in height, so
+                // it is dropped only when no ear is left.
                 for (int k = 0; k < idx.Count && !clipped; k++)
                 {
                     int a = idx[(k + idx.Count - 1) % idx.Count], b = idx[k], c = idx[(k + 1) % idx.Count];
                     double cr = orient(a, b, c);
-                    if (Math.Abs(cr) <= eps)
-                    {
-                        idx.RemoveAt(k);
-                        clipped = true;
-                    }
-                    else if (cr > 0 && !idx.Any(q => q != a && q != b && q != c
+                    if (cr > eps && !idx.Any(q => q != a && q != b && q != c
                         && orient(a, b, q) >= -eps && orient(b, c, q) >= -eps && orient(c, a, q) >= -eps))
                     {
                         emit(a, b, c);
+                        idx.RemoveAt(k);
+                        clipped = true;
+                    }
+                }
+                for (int k = 0; k < idx.Count && !clipped; k++)
+                {
+                    if (Math.Abs(orient(idx[(k + idx.Count - 1) % idx.Count], idx[k], idx[(k + 1) % idx.Count])) <= eps)
+                    {
                         idx.RemoveAt(k);
                         clipped = true;
                     }

@@ -348,7 +348,12 @@ namespace CS_Spiral_concrete_stairs_Net_m006
             sp.End();
             OperationCommand.Add(new Point[] { PlatStrtPnt, PlatEndPnt });
             OperationCommand.Add(OtherPts);
+            double strtPntZ = PlatStrtPnt.Z;
             OperationCommand.Begin(cs);
+            // The levels were read in the plane current before; the start point's change of Z
+            // carries them into the working system, where the steps are made.
+            sPlatZ += PlatStrtPnt.Z - strtPntZ;
+            ePlatZ += PlatStrtPnt.Z - strtPntZ;
             // Getting the crossing points of the step lines with the plate
             ArrayList allPointsAL = GetCrossingPoints(OtherPts);
             ArrayList hutePointAL = new ArrayList();
@@ -1681,7 +1686,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                 linePlane.Begin(lineCs);
                 Solid currentSolid = plate.GetSolid();
                 result = currentSolid.Intersect(start, end);
-                if (!(result == null && result.Count != 0))
+                if (!(result != null && result.Count != 0))
                     result = IntersectWithOffset(start, end, currentSolid);
                 linePlane.Add(result);
                 linePlane.End();

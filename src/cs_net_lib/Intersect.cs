@@ -19,15 +19,15 @@ namespace cs_net_lib
 
          public LineSolidIntersect(TSM.Model model) { _model = model; }
 
-         /// <summary>The hits of the line p1-p2 with the part's solid, ordered from p1; never null.</summary>
+         /// <summary>The hits of the line through p1 and p2 (past both) with the part's solid, ordered from p1 toward p2; never null.</summary>
          public List<Point> LineIntersect(TSM.Part part, Point p1, Point p2, TSM.Solid.SolidCreationTypeEnum type)
          {
             var result = new List<Point>();
             TSM.Solid solid = part == null ? null : part.GetSolid(type);
-            ArrayList hits = solid == null ? null : solid.Intersect(p1, p2);
+            Vector dir = Geo.Sub(p2, p1);
+            ArrayList hits = solid == null ? null : solid.Intersect(Geo.Offset(p1, Geo.Unit(dir), -1.0e7), Geo.Offset(p2, Geo.Unit(dir), 1.0e7));
             if (hits == null)
                return result;
-            Vector dir = Geo.Sub(p2, p1);
             foreach (Point hit in hits.OfType<Point>().OrderBy(h => Geo.Dot(Geo.Sub(h, p1), dir)))
             {
                if (result.Count == 0 || !Geo.CompareTwoPoints3D(result[result.Count - 1], hit))
