@@ -563,33 +563,36 @@ class SpiralStairBuilder
             return;
         }
 
+        // There is one end point per cut. Steps left uncut at the start (FirstStepOption 1 or no
+        // rise) have none, so the end points belong to the steps from index acut on.
+        int acut = combotec.Count > 0 ? base_bot.Count - combotec.Count : 0;
         cs_net_lib.SetPlane aplane = new cs_net_lib.SetPlane(model);
         aplane.Add(pointscontourbotfirst);
         aplane.Add(combotec);
         for (int k = 0; k < combotec.Count; k++)
         {
-            aplane.Begin(olistbotcontour[k].GetCoordinateSystem());
+            aplane.Begin(olistbotcontour[k + acut].GetCoordinateSystem());
             combotec[k].X = 0;
             aplane.End();
         }
 
-        List<List<T3D.Point>> abothits = new List<List<T3D.Point>>();
+        List<List<T3D.Point>> abothits = Enumerable.Range(0, acut).Select(i => new List<T3D.Point>()).ToList();
         for (int k = 0; k < combotec.Count; k++)
         {
             cs_net_lib.SetPlane asideplane = new cs_net_lib.SetPlane(model);
             asideplane.Add(pointscontourbotsec);
             asideplane.Add(pointscontourbotfirst);
             asideplane.Add(combotec);
-            asideplane.Begin(olistbotcontour[k].GetCoordinateSystem());
+            asideplane.Begin(olistbotcontour[k + acut].GetCoordinateSystem());
             T3D.Point astart = new T3D.Point(combotec[k]);
             T3D.Point aend = new T3D.Point(combotec[k]);
             // A side line from the step start runs 100 past the step width and 10 below it, so it
             // crosses the plate. The two hits mark the outer and inner edge points.
-            aend.X = Geo.GetDistanceBeetveenTwoPoints2D(pointscontourbotfirst[k], pointscontourbotsec[k]) + 100;
+            aend.X = Geo.GetDistanceBeetveenTwoPoints2D(pointscontourbotfirst[k + acut], pointscontourbotsec[k + acut]) + 100;
             astart.Z -= 10;
             aend.Z -= 10;
             Intersect.LineSolidIntersect aintersection = new Intersect.LineSolidIntersect(model);
-            List<T3D.Point> ahits = aintersection.LineIntersect(olistbotcontour[k], astart, aend,
+            List<T3D.Point> ahits = aintersection.LineIntersect(olistbotcontour[k + acut], astart, aend,
               Tekla.Structures.Model.Solid.SolidCreationTypeEnum.RAW);
             asideplane.Add(new T3D.Point[] { astart });
             asideplane.Add(new T3D.Point[] { aend });
@@ -600,7 +603,7 @@ class SpiralStairBuilder
 
         T3D.Point afirstouter = new T3D.Point();
         T3D.Point afirstinner = new T3D.Point();
-        for (int k = 0; k < combotec.Count - 1; k++)
+        for (int k = 0; k < abothits.Count - 1; k++)
         {
             // Hit index 0 is taken as outer and 1 as inner. A step with fewer than two hits throws
             // here.
