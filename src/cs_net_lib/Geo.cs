@@ -68,13 +68,13 @@ namespace cs_net_lib
       /// <summary>A new point: p moved by distance along the direction.</summary>
       public static Point MovePoint(Point p, Vector direction, double distance)
       {
-         return Offset(p, Unit(direction), distance);
+         return p + direction.GetNormal() * distance;
       }
 
       /// <summary>A new point at distance from 'from' toward 'toward' (negative: away from it).</summary>
       public static Point MovePointOnLine(Point from, Point toward, double distance)
       {
-         return Offset(from, Unit(Sub(toward, from)), distance);
+         return from + new Vector(toward - from).GetNormal() * distance;
       }
 
       /// <summary>Sorts the list in place by plan distance from reference, nearest first.</summary>
@@ -94,7 +94,7 @@ namespace cs_net_lib
 
       public static double GetDistanceBeetveenTwoPoints3D(Point a, Point b)
       {
-         return Len(Sub(a, b));
+         return new Vector(a - b).GetLength();
       }
 
       /// <summary>Distance from p to the infinite line.</summary>
@@ -112,7 +112,7 @@ namespace cs_net_lib
       /// <summary>Angle at vertex between the rays to a and b, in radians (0 to pi).</summary>
       public static double GetAngle3D(Point vertex, Point a, Point b)
       {
-         return Angle(Sub(a, vertex), Sub(b, vertex));
+         return Angle(new Vector(a - vertex), new Vector(b - vertex));
       }
 
       /// <summary>
@@ -129,37 +129,24 @@ namespace cs_net_lib
       {
          double s, t;
          ClosestParameters(a1, a2, b1, b2, !asLines, out s, out t);
-         return new List<Point> { Offset(a1, Sub(a2, a1), s), Offset(b1, Sub(b2, b1), t) };
+         return new List<Point> { a1 + new Vector(a2 - a1) * s, b1 + new Vector(b2 - b1) * t };
       }
       #endregion
 
-      #region - Vector helpers (internal)
-      internal static Vector Sub(Point a, Point b) { return new Vector(a.X - b.X, a.Y - b.Y, a.Z - b.Z); }
-      internal static double Dot(Point a, Point b) { return a.X * b.X + a.Y * b.Y + a.Z * b.Z; }
-      internal static Vector Cross(Point a, Point b) { return new Vector(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X); }
-      internal static double Len(Point v) { return Math.Sqrt(Dot(v, v)); }
-      internal static Point Offset(Point p, Point v, double f) { return new Point(p.X + v.X * f, p.Y + v.Y * f, p.Z + v.Z * f); }
-
-      /// <summary>Unit vector; a zero vector stays zero.</summary>
-      internal static Vector Unit(Point v)
+      #region - Helpers (internal)
+      internal static double Angle(Vector u, Vector v)
       {
-         double l = Len(v);
-         return l > 0 ? new Vector(v.X / l, v.Y / l, v.Z / l) : new Vector(0, 0, 0);
-      }
-
-      internal static double Angle(Point u, Point v)
-      {
-         if (Len(u) == 0 || Len(v) == 0)
+         if (u.GetLength() == 0 || v.GetLength() == 0)
             return 0.0;
-         return Math.Atan2(Len(Cross(u, v)), Dot(u, v));
+         return Math.Atan2(u.Cross(v).GetLength(), u.Dot(v));
       }
 
       internal static Point ClosestOnSegment(Point start, Point end, Point p)
       {
-         Vector d = Sub(end, start);
-         double ll = Dot(d, d);
-         double t = ll > 0 ? Math.Max(0.0, Math.Min(1.0, Dot(Sub(p, start), d) / ll)) : 0.0;
-         return Offset(start, d, t);
+         Vector d = new Vector(end - start);
+         double ll = d.Dot(d);
+         double t = ll > 0 ? Math.Max(0.0, Math.Min(1.0, new Vector(p - start).Dot(d) / ll)) : 0.0;
+         return start + d * t;
       }
 
       /// <summary>
@@ -168,8 +155,8 @@ namespace cs_net_lib
       /// </summary>
       internal static void ClosestParameters(Point a1, Point a2, Point b1, Point b2, bool clamp, out double s, out double t)
       {
-         Vector d1 = Sub(a2, a1), d2 = Sub(b2, b1), r = Sub(a1, b1);
-         double a = Dot(d1, d1), e = Dot(d2, d2), f = Dot(d2, r), c = Dot(d1, r), b = Dot(d1, d2);
+         Vector d1 = new Vector(a2 - a1), d2 = new Vector(b2 - b1), r = new Vector(a1 - b1);
+         double a = d1.Dot(d1), e = d2.Dot(d2), f = d2.Dot(r), c = d1.Dot(r), b = d1.Dot(d2);
          double denom = a * e - b * b;
          s = 0.0;
          t = 0.0;

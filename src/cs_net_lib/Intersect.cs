@@ -24,11 +24,11 @@ namespace cs_net_lib
          {
             var result = new List<Point>();
             TSM.Solid solid = part == null ? null : part.GetSolid(type);
-            Vector dir = Geo.Sub(p2, p1);
-            ArrayList hits = solid == null ? null : solid.Intersect(Geo.Offset(p1, Geo.Unit(dir), -1.0e7), Geo.Offset(p2, Geo.Unit(dir), 1.0e7));
+            Vector dir = new Vector(p2 - p1);
+            ArrayList hits = solid == null ? null : solid.Intersect(p1 + dir.GetNormal() * -1.0e7, p2 + dir.GetNormal() * 1.0e7);
             if (hits == null)
                return result;
-            foreach (Point hit in hits.OfType<Point>().OrderBy(h => Geo.Dot(Geo.Sub(h, p1), dir)))
+            foreach (Point hit in hits.OfType<Point>().OrderBy(h => new Vector(h - p1).Dot(dir)))
             {
                if (result.Count == 0 || !Geo.CompareTwoPoints3D(result[result.Count - 1], hit))
                   result.Add(hit);
@@ -40,10 +40,10 @@ namespace cs_net_lib
          public List<Point> LineIntersect(TSM.Part part, Line line, TSM.Solid.SolidCreationTypeEnum type)
          {
             const double reach = 1.0e7;
-            Vector dir = Geo.Unit(line.Direction);
-            if (Geo.Len(dir) == 0)
+            Vector dir = line.Direction.GetNormal();
+            if (dir.GetLength() == 0)
                return new List<Point>();
-            return LineIntersect(part, Geo.Offset(line.Origin, dir, -reach), Geo.Offset(line.Origin, dir, reach), type);
+            return LineIntersect(part, line.Origin + dir * -reach, line.Origin + dir * reach, type);
          }
       }
 
@@ -61,18 +61,18 @@ namespace cs_net_lib
          /// </summary>
          public ArrayList PlaneIntersect(TSM.Part part, Point origin, Point onAxisX, Point onAxisY, TSM.Solid.SolidCreationTypeEnum type)
          {
-            Vector normal = Geo.Unit(Geo.Cross(Geo.Sub(onAxisX, origin), Geo.Sub(onAxisY, origin)));
+            Vector normal = new Vector(onAxisX - origin).Cross(new Vector(onAxisY - origin)).GetNormal();
             List<List<List<Point>>> faces = ReadFaces(part == null ? null : part.GetSolid(type));
-            Func<Point, double> side = p => Geo.Dot(Geo.Sub(p, origin), normal);
+            Func<Point, double> side = p => new Vector(p - origin).Dot(normal);
 
             List<List<Point>> loops = faces
                .Where(f => f.Count > 0 && f[0].Count > 2 && f[0].All(p => Compare.ZR(side(p))))
                .Select(f => f[0].Select(p => new Point(p.X, p.Y, p.Z)).ToList()).ToList();
-            if (loops.Count == 0 && Geo.Len(normal) > 0)
+            if (loops.Count == 0 && normal.GetLength() > 0)
                loops = ChainSegments(faces.SelectMany(f => CutFace(f, side, normal)).ToList());
 
             var result = new ArrayList();
-            foreach (List<Point> loop in loops.OrderByDescending(l => Geo.Len(AreaVector(l))))
+            foreach (List<Point> loop in loops.OrderByDescending(l => AreaVector(l).GetLength()))
                result.Add(new ArrayList(loop));
             if (result.Count == 0)
                result.Add(new ArrayList());
@@ -121,15 +121,15 @@ namespace cs_net_lib
                      double td = da; da = db; db = td;
                   }
                   // from the negative end, so both faces of the edge compute the same point
-                  crossings.Add(db <= Compare.EPS ? new Point(b.X, b.Y, b.Z) : Geo.Offset(a, Geo.Sub(b, a), da / (da - db)));
+                  crossings.Add(db <= Compare.EPS ? new Point(b.X, b.Y, b.Z) : a + new Vector(b - a) * (da / (da - db)));
                }
             }
             if (crossings.Count < 2)
                yield break;
-            Vector along = Geo.Cross(normal, AreaVector(loops[0]));
-            if (Geo.Len(along) == 0)
-               along = Geo.Sub(crossings[crossings.Count - 1], crossings[0]);
-            List<Point> sorted = crossings.OrderBy(p => Geo.Dot(p, along)).ToList();
+            Vector along = normal.Cross(AreaVector(loops[0]));
+            if (along.GetLength() == 0)
+               along = new Vector(crossings[crossings.Count - 1] - crossings[0]);
+            List<Point> sorted = crossings.OrderBy(p => new Vector(p).Dot(along)).ToList();
             for (int i = 0; i + 1 < sorted.Count; i += 2)
             {
                if (!Geo.CompareTwoPoints3D(sorted[i], sorted[i + 1]))
@@ -175,7 +175,7 @@ namespace cs_net_lib
             var sum = new Vector(0, 0, 0);
             for (int i = 0; i < loop.Count; i++)
             {
-               Vector c = Geo.Cross(loop[i], loop[(i + 1) % loop.Count]);
+               Vector c = new Vector(loop[i]).Cross(new Vector(loop[(i + 1) % loop.Count]));
                sum = new Vector(sum.X + c.X, sum.Y + c.Y, sum.Z + c.Z);
             }
             return sum;
@@ -218,17 +218,17 @@ namespace cs_net_lib
       {
          if (result == null)
             result = new List<Point>();
-         Vector da = Geo.Sub(a2, a1), db = Geo.Sub(b2, b1);
-         double la = Geo.Len(da), lb = Geo.Len(db);
+         Vector da = new Vector(a2 - a1), db = new Vector(b2 - b1);
+         double la = da.GetLength(), lb = db.GetLength();
          if (la == 0)
             return false;
          bool bIsPoint = lb < 1e-9;
-         if (!bIsPoint && Geo.Len(Geo.Cross(Geo.Unit(da), Geo.Unit(db))) < 1e-9)
+         if (!bIsPoint && da.GetNormal().Cross(db.GetNormal()).GetLength() < 1e-9)
             return false;
          double s, t;
          Geo.ClosestParameters(a1, a2, b1, bIsPoint ? b1 : b2, false, out s, out t);
-         Point onA = Geo.Offset(a1, da, s);
-         Point onB = bIsPoint ? new Point(b1.X, b1.Y, b1.Z) : Geo.Offset(b1, db, t);
+         Point onA = a1 + da * s;
+         Point onB = bIsPoint ? new Point(b1.X, b1.Y, b1.Z) : b1 + db * t;
          if (!Compare.ZR(Geo.GetDistanceBeetveenTwoPoints3D(onA, onB))
             || aIsSegment && !InRange(s, la) || !bIsPoint && !InRange(t, lb))
             return false;

@@ -46,13 +46,13 @@ namespace cs_net_lib
          Matrix toGlobal = previous.TransformationMatrixToGlobal;
          // the system is read before any point moves: its origin may be a registered point
          Point o = toGlobal.Transform(origin);
-         Vector x = Geo.Sub(toGlobal.Transform(new Point(origin.X + axisX.X, origin.Y + axisX.Y, origin.Z + axisX.Z)), o);
-         Vector y = Geo.Sub(toGlobal.Transform(new Point(origin.X + axisY.X, origin.Y + axisY.Y, origin.Z + axisY.Z)), o);
-         x = Geo.Unit(x);
-         Vector z = Geo.Unit(Geo.Cross(x, y));
-         if (Geo.Len(z) == 0)
-            z = Geo.Unit(Geo.Cross(x, System.Math.Abs(x.Z) < 0.9 ? new Vector(0, 0, 1) : new Vector(1, 0, 0)));
-         y = Geo.Cross(z, x);
+         Vector x = new Vector(toGlobal.Transform(origin + axisX) - o);
+         Vector y = new Vector(toGlobal.Transform(origin + axisY) - o);
+         x = x.GetNormal();
+         Vector z = x.Cross(y).GetNormal();
+         if (z.GetLength() == 0)
+            z = x.Cross(System.Math.Abs(x.Z) < 0.9 ? new Vector(0, 0, 1) : new Vector(1, 0, 0)).GetNormal();
+         y = z.Cross(x);
 
          var plane = new TSM.TransformationPlane(new CoordinateSystem(o, x, y));
          Move(previous.TransformationMatrixToGlobal, plane.TransformationMatrixToLocal);
