@@ -65,13 +65,9 @@ namespace Tekla.Structures.Catalogs
         public double BendRadius { get; internal set; }
     }
 
-    public class RebarItemEnumerator
+    public class RebarItemEnumerator : ListEnumerator<RebarItem>
     {
-        private readonly List<RebarItem> items;
-        private int index = -1;
-        internal RebarItemEnumerator(List<RebarItem> items) { this.items = items; }
-        public bool MoveNext() { return ++index < items.Count; }
-        public RebarItem Current { get { return index >= 0 && index < items.Count ? items[index] : null; } }
+        internal RebarItemEnumerator(List<RebarItem> items) : base(items) { }
     }
 
     public class CatalogHandler

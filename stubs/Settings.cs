@@ -1,5 +1,5 @@
-// Stand-in for the host program's API (the host can't be had here): object identifiers and
-// advanced options (read from environment variables of the same name).
+// Stand-in for the host program's API (the host can't be had here): object identifiers, the list
+// enumerators, and advanced options (read from environment variables of the same name).
 using System;
 
 namespace Tekla.Structures
@@ -11,6 +11,16 @@ namespace Tekla.Structures
 
         public Identifier() { }
         public Identifier(int id) { ID = id; }
+    }
+
+    /// <summary>The enumerators of the API over a ready list: MoveNext, then Current (null past the end).</summary>
+    public abstract class ListEnumerator<T> where T : class
+    {
+        private readonly System.Collections.Generic.List<T> items;
+        private int index = -1;
+        internal ListEnumerator(System.Collections.Generic.List<T> items) { this.items = items; }
+        public bool MoveNext() { return ++index < items.Count; }
+        public T Current { get { return index >= 0 && index < items.Count ? items[index] : null; } }
     }
 
     public static class TeklaStructuresSettings

@@ -350,22 +350,14 @@ namespace Tekla.Structures.Solid
         public VertexEnumerator GetVertexEnumerator() { return new VertexEnumerator(vertices); }
     }
 
-    public class FaceEnumerator
+    public class FaceEnumerator : ListEnumerator<Face>
     {
-        private readonly List<Face> items;
-        private int index = -1;
-        internal FaceEnumerator(List<Face> items) { this.items = items; }
-        public bool MoveNext() { return ++index < items.Count; }
-        public Face Current { get { return index >= 0 && index < items.Count ? items[index] : null; } }
+        internal FaceEnumerator(List<Face> items) : base(items) { }
     }
 
-    public class LoopEnumerator
+    public class LoopEnumerator : ListEnumerator<Loop>
     {
-        private readonly List<Loop> items;
-        private int index = -1;
-        internal LoopEnumerator(List<Loop> items) { this.items = items; }
-        public bool MoveNext() { return ++index < items.Count; }
-        public Loop Current { get { return index >= 0 && index < items.Count ? items[index] : null; } }
+        internal LoopEnumerator(List<Loop> items) : base(items) { }
     }
 
     public class VertexEnumerator
