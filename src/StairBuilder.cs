@@ -406,8 +406,9 @@ internal class StairBuilder
 		ContourPoint leftNeighbour;
 		ContourPoint rightNeighbour;
 		// Each neighbour is the contour point next to an edge end on the side away from the other
-		// end, wrapping around the closed contour.
-		if (firstIndex < secondIndex)
+		// end, wrapping around the closed contour. The closing side (last point to point 0) runs
+		// forward like the others.
+		if (firstIndex < secondIndex || firstIndex == count - 1 && secondIndex == 0)
 		{
 			if (secondIndex == count - 1)
 			{

@@ -256,9 +256,9 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                                                 var l = new LineSegment(new Point(p1), new Point(p2));
 
                                                 // The second and later copies of a repeated segment
-                                                // are recorded here. Each recorded copy later
-                                                // removes one equal segment from the list, so an
-                                                // edge listed twice vanishes entirely.
+                                                // are recorded here. Every segment equal to a
+                                                // recorded copy is removed later, so an edge
+                                                // listed twice vanishes entirely.
                                                 if (removeInternal)
                                                     if (segments.Any(j => Geo.CompareTwoLinesSegment3D(j, l)))
                                                         intersections.Add(l);
@@ -266,7 +266,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                                                 segments.Add(l);
                                             }
                                         });
-            intersections.ForEach(a => segments.Remove(a));
+            segments.RemoveAll(s => intersections.Any(a => Geo.CompareTwoLinesSegment3D(a, s)));
 
             return segments;
         }
