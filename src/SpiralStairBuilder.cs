@@ -1195,7 +1195,7 @@ class SpiralStairBuilder
             // If the second point misses the second step plate, the first point is dropped. The
             // bar start is reset to the original plan position, keeping the height of the new
             // first point.
-            if (olist.Count > 0 && aintersection.LineIntersect(olist[1].Plate,
+            if (olist.Count > 1 && aintersection.LineIntersect(olist[1].Plate,
               new T3D.Point(aresult[1].X, aresult[1].Y, 10000),
               new T3D.Point(aresult[1].X, aresult[1].Y, -10000),
               Tekla.Structures.Model.Solid.SolidCreationTypeEnum.RAW).Count == 0)
@@ -1396,7 +1396,7 @@ class SpiralStairBuilder
                 {
                     break;
                 }
-                apoints.Remove(apoints[j]);
+                apoints.Remove(apoints[j--]);
             }
         }
     }

@@ -221,7 +221,12 @@ internal class StairPlateBuilder
 
         if (num >= 2)
         {
-            var bentPlate = new BentPlate();
+            var bentPlate = Operation.CreateBentPlateByParts(parts[0], parts[1]);
+            
+            for (var i = 2; i < parts.Count; i++)
+            {
+                bentPlate = Operation.CreateBentPlateByParts(bentPlate, parts[i]);
+            }
 
             bentPlate.Class = data.CastPLClass;
             bentPlate.Finish = "oil";
@@ -231,13 +236,7 @@ internal class StairPlateBuilder
             bentPlate.PartNumber.Prefix = data.CastPLPartPref;
             bentPlate.SetUserProperty("DOC_TITLE", data.CastPLComment);
             bentPlate.PartNumber.StartNumber = data.CastPLPartNr;
-
-            bentPlate = Operation.CreateBentPlateByParts(parts[0], parts[1]);
-            
-            for (var i = 2; i < parts.Count; i++)
-            {
-                bentPlate = Operation.CreateBentPlateByParts(bentPlate, parts[i]);
-            }
+            bentPlate.Modify();
 
             return bentPlate;
         }

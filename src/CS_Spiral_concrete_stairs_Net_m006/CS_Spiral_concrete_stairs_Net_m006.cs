@@ -325,7 +325,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                     ePlatZ = sPlatZ + topRise;
                     break;
                 case 3:
-                    ePlatZ = sPlatZ + (stepLevel * OtherPts.Count - 1d);
+                    ePlatZ = sPlatZ + stepLevel * (OtherPts.Count - 1d);
                     break;
             }
             // The working system starts at the first contour point of the landing plate and
@@ -1243,6 +1243,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                         leftCutPlane = new GeometricPlane(leftTop, new Vector(leftFar - leftTop), new Vector(p3 - p4));
                         ApplyEdgeChamfer(ref cp4, HuteLT, frontPlane, leftEdge, leftCutPlane, false);
                         ApplyLineChamfer(ref cp4, frontPlane, leftOffsetStart, leftOffsetEnd);
+                        LimitChamfer(ref cp4, bottomLimit);
                         step.AddContourPoint(cp4);
                         ArrayList leftCorners = new ArrayList();
                         LineSegment plateSegment = new LineSegment();
@@ -1759,7 +1760,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                             for (int j = i + 1; j < intersection.Count; j++)
                             {
                                 if (cs_net_lib.Compare.LT(Distance.PointToPoint(point, intersection[j] as Point), 2d))
-                                    intersection.RemoveAt(j);
+                                    intersection.RemoveAt(j--);
                             }
                         }
                         linePlane.Add(intersection);
@@ -1995,9 +1996,9 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                 if (pointIndex == -1)
                 {
                     Point plateCorner = new Point();
+                    double best = double.MaxValue;
                     for (int i = 0; i < plateLT.Count; i++)
                     {
-                        double best = double.MaxValue;
                         LineSegment plateSegment = plateLT[i] as LineSegment;
                         Line guide = new Line(new Point(segStart.X, segStart.Y), new Point(segEnd.X, segEnd.Y));
                         LineSegment flatSegment = new LineSegment(new Point(plateSegment.Point1.X, plateSegment.Point1.Y), new Point(plateSegment.Point2.X, plateSegment.Point2.Y));

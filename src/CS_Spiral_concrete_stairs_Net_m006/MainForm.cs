@@ -516,11 +516,11 @@ namespace CS_Spiral_concrete_stairs_Net_m006
 			while (i < tabs.TabCount) // always start with tab nr. 1
 			{
 				TabPage tabPage = tabs.TabPages[i];
-				tabPage.Select();
+				tabs.SelectedTab = tabPage;
 				i = i + 1;
 			}
 			// do last tab | tab 0
-			tabs.TabPages[0].Select();
+			tabs.SelectedTab = tabs.TabPages[0];
 		}
 
 		private void OnSecondMaterialChanged(object sender, EventArgs e)

@@ -484,9 +484,9 @@ namespace cs_net_lib
       private ToolStripMenuItem createItem(int i)
       {
          Bitmap bm = new Bitmap(25, 25);
-         Graphics g = Graphics.FromImage(bm);
-         SolidBrush fillBrosh = new SolidBrush(teklaColor[i]);
-         g.FillRectangle(fillBrosh, 0, 0, 25, 25);
+         using (Graphics g = Graphics.FromImage(bm))
+         using (SolidBrush fillBrosh = new SolidBrush(teklaColor[i]))
+            g.FillRectangle(fillBrosh, 0, 0, 25, 25);
 
          ToolStripMenuItem item = new ToolStripMenuItem("      " + i.ToString(), bm);
          item.Name = "color_" + i.ToString();
