@@ -6,7 +6,6 @@ using System.Reflection;
 using Tekla.Structures;
 using Tekla.Structures.Geometry3d;
 using TSM = Tekla.Structures.Model;
-using TSS = Tekla.Structures.Solid;
 
 namespace cs_net_lib.Extensions
 {
@@ -38,21 +37,7 @@ namespace cs_net_lib.Extensions
       /// <summary>One list of vertex points per loop of each face of the solid.</summary>
       public static List<List<Point>> GetSolidFacesPoints(TSM.Solid solid)
       {
-         var result = new List<List<Point>>();
-         TSS.FaceEnumerator faces = solid == null ? null : solid.GetFaceEnumerator();
-         while (faces != null && faces.MoveNext())
-         {
-            TSS.LoopEnumerator loops = faces.Current.GetLoopEnumerator();
-            while (loops != null && loops.MoveNext())
-            {
-               var points = new List<Point>();
-               TSS.VertexEnumerator vertices = loops.Current.GetVertexEnumerator();
-               while (vertices != null && vertices.MoveNext())
-                  points.Add(vertices.Current);
-               result.Add(points);
-            }
-         }
-         return result;
+         return Intersect.PlaneSolidIntersect.ReadFaces(solid).SelectMany(face => face).ToList();
       }
 
       /// <summary>

@@ -79,7 +79,7 @@ namespace cs_net_lib
             return result;
          }
 
-         static List<List<List<Point>>> ReadFaces(TSM.Solid solid)
+         internal static List<List<List<Point>>> ReadFaces(TSM.Solid solid)
          {
             var faces = new List<List<List<Point>>>();
             TSS.FaceEnumerator faceEnum = solid == null ? null : solid.GetFaceEnumerator();
