@@ -168,9 +168,9 @@ namespace CS_Spiral_concrete_stairs_Net_m006
             {
                 // Shared segments are compared with the given edge one by one; the first neighbour
                 // with a matching segment wins.
-                var shaedEdge = GetSharedSegments(cf);
-                if (shaedEdge.Count() <= 0) continue;
-                if (shaedEdge.FirstOrDefault(a => Geo.CompareTwoLinesSegment3D(edge, a)) != null) return cf;
+                var sharedEdges = GetSharedSegments(cf);
+                if (sharedEdges.Count() <= 0) continue;
+                if (sharedEdges.FirstOrDefault(a => Geo.CompareTwoLinesSegment3D(edge, a)) != null) return cf;
             }
 
             return null;
@@ -242,7 +242,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
         public IEnumerable<LineSegment> GetAllSegments(bool removeInternal = false)
         {
             var segments = new List<LineSegment>();
-            var intersections = new List<LineSegment>();
+            var repeatedSegments = new List<LineSegment>();
 
             Loops.ToList().ForEach(a =>
                                         {
@@ -261,12 +261,12 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                                                 // listed twice vanishes entirely.
                                                 if (removeInternal)
                                                     if (segments.Any(j => Geo.CompareTwoLinesSegment3D(j, l)))
-                                                        intersections.Add(l);
+                                                        repeatedSegments.Add(l);
 
                                                 segments.Add(l);
                                             }
                                         });
-            segments.RemoveAll(s => intersections.Any(a => Geo.CompareTwoLinesSegment3D(a, s)));
+            segments.RemoveAll(s => repeatedSegments.Any(a => Geo.CompareTwoLinesSegment3D(a, s)));
 
             return segments;
         }
