@@ -275,14 +275,14 @@ internal class StairBuilder
 		contourPlate.AddContourPoint(new ContourPoint(new Point(point), null));
 		point.Z -= 22.0 + Math.Abs(edgeChamfer);
 		contourPlate.AddContourPoint(new ContourPoint(new Point(point), null));
-		point.Y += (double)(11 * side);
+		point.Y += 11 * side;
 		contourPlate.AddContourPoint(new ContourPoint(new Point(point), null));
 		point.Z += 11.0 + Math.Abs(edgeChamfer) - S.Elevation;
 		LowerPoints.Add(new Point(point));
 		contourPlate.AddContourPoint(new ContourPoint(new Point(point), null));
 		// From the lower point the profile runs one cut width along the side, then rises by the
 		// bottom flange height.
-		point.Y += width * (double)side;
+		point.Y += width * side;
 		OffsetPoints.Add(new Point(point));
 		endPoint = new Point(point);
 		contourPlate.AddContourPoint(new ContourPoint(new Point(point), Middle));
@@ -362,7 +362,7 @@ internal class StairBuilder
 		{
 			S = 15.0;
 		}
-		S = (double)(-V) * S * cs_net_lib.Constants.DEG_TO_RAD;
+		S = -V * S * cs_net_lib.Constants.DEG_TO_RAD;
 		double rotatedZ = Math.Cos(S) * (start.Z - pivot.Z) - Math.Sin(S) * (start.Y - pivot.Y) + pivot.Z;
 		double rotatedY = Math.Sin(S) * (start.Z - pivot.Z) + Math.Cos(S) * (start.Y - pivot.Y) + pivot.Y;
 		point.Z = rotatedZ;
