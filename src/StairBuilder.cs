@@ -222,11 +222,11 @@ internal class StairBuilder
 	/// </summary>
 	private void AddChamferCut(StairStep S, Chamfer Bottom, Chamfer Middle, Chamfer Top, StepDimensions Slot)
 	{
-		Vector vector = new Vector(S.PrimaryEdge.Point1 - S.PrimaryEdge.Point2);
+		Vector edgeDirection = new Vector(S.PrimaryEdge.Point1 - S.PrimaryEdge.Point2);
 		// The X and Y of the edge direction are swapped with one sign changed, turning it 90
 		// degrees about Z to give the local Y axis across the edge.
-		Vector vector2 = new Vector(0.0 - vector.Y, vector.X, vector.Z);
-		CoordinateSystem coordinateSystem = new CoordinateSystem(S.PrimaryEdge.Point1, vector, vector2);
+		Vector acrossDirection = new Vector(0.0 - edgeDirection.Y, edgeDirection.X, edgeDirection.Z);
+		CoordinateSystem coordinateSystem = new CoordinateSystem(S.PrimaryEdge.Point1, edgeDirection, acrossDirection);
 		StepCoordinateSystems.Add(coordinateSystem);
 		Point endPoint = new Point();
 		// While SetPlane is begun, every added point and segment is expressed in the edge system.
@@ -250,12 +250,12 @@ internal class StairBuilder
 		S.Plate.Select();
 		// The profile thickness is the plate's X extent plus 2, rounded, so the cut plate, centred
 		// in depth, overhangs both ends by about 1.
-		int x = (int)Math.Round(Math.Abs(S.Plate.GetSolid().MaximumPoint.X - S.Plate.GetSolid().MinimumPoint.X + 2.0));
+		int thickness = (int)Math.Round(Math.Abs(S.Plate.GetSolid().MaximumPoint.X - S.Plate.GetSolid().MinimumPoint.X + 2.0));
 		ContourPlate contourPlate = new ContourPlate();
 		contourPlate.Name = StringResolver.LookupString(8591);
 		contourPlate.Material.MaterialString = StringResolver.LookupString(8568);
 		contourPlate.Class = StringResolver.LookupString(8640);
-		contourPlate.Profile.ProfileString = StringResolver.LookupString(8661) + x;
+		contourPlate.Profile.ProfileString = StringResolver.LookupString(8661) + thickness;
 		contourPlate.Position.Depth = Position.DepthEnum.MIDDLE;
 		Point point = cs_net_lib.Geo.GetCenterPoint3D(S.PrimaryEdge.Point1, S.PrimaryEdge.Point2);
 		// The start point sits at the middle of the X extent and at the Y and Z of the edge
