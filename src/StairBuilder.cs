@@ -329,42 +329,42 @@ internal class StairBuilder
 	/// angle, and the result is where the tilted line meets a horizontal line. The sign of the
 	/// result depends on the side, and the caller takes its absolute value.
 	/// </summary>
-	private double GetCutWidth(StairStep I, StepDimensions P, int Z)
+	private double GetCutWidth(StairStep step, StepDimensions dimensions, int side)
 	{
 		double result = 0.0;
-		if (P.IsRotated)
+		if (dimensions.IsRotated)
 		{
-			Point pivot = new Point(0.0, 0.0, 0.0 - P.TFlangeHeight);
-			Point start = new Point(0.0, 0.0, 0.0 - I.Elevation + P.BFlangeHeight);
+			Point pivot = new Point(0.0, 0.0, 0.0 - dimensions.TFlangeHeight);
+			Point start = new Point(0.0, 0.0, 0.0 - step.Elevation + dimensions.BFlangeHeight);
 			// The horizontal probe line is 100 long, runs toward the opposite side, and sits at
 			// the height of the bottom flange above -Elevation.
-			Point end = new Point(start.X, start.Y - 100 * Z, start.Z);
-			result = GetRotatedIntersection(end, start, pivot, P.Width, Z).Y;
+			Point end = new Point(start.X, start.Y - 100 * side, start.Z);
+			result = GetRotatedIntersection(end, start, pivot, dimensions.Width, side).Y;
 		}
 		else
 		{
-			result = P.Width;
+			result = dimensions.Width;
 		}
 		return result;
 	}
 
 	/// <summary>
-	/// Rotates start about the pivot in the local YZ plane by S degrees, using a sign opposite to
-	/// the side V. It returns the closest point between the probe segment and the
+	/// Rotates start about the pivot in the local YZ plane by angle degrees, using a sign opposite to
+	/// the side. It returns the closest point between the probe segment and the
 	/// pivot-to-rotated-point segment.
 	/// </summary>
-	private Point GetRotatedIntersection(Point end, Point start, Point pivot, double S, int V)
+	private Point GetRotatedIntersection(Point end, Point start, Point pivot, double angle, int side)
 	{
 		Point point = new Point();
 		// Angles above 80 are replaced by 15 degrees. This keeps the tilted line away from
 		// parallel with the vertical.
-		if (cs_net_lib.Compare.GT(S, 80.0))
+		if (cs_net_lib.Compare.GT(angle, 80.0))
 		{
-			S = 15.0;
+			angle = 15.0;
 		}
-		S = -V * S * cs_net_lib.Constants.DEG_TO_RAD;
-		double rotatedZ = Math.Cos(S) * (start.Z - pivot.Z) - Math.Sin(S) * (start.Y - pivot.Y) + pivot.Z;
-		double rotatedY = Math.Sin(S) * (start.Z - pivot.Z) + Math.Cos(S) * (start.Y - pivot.Y) + pivot.Y;
+		angle = -side * angle * cs_net_lib.Constants.DEG_TO_RAD;
+		double rotatedZ = Math.Cos(angle) * (start.Z - pivot.Z) - Math.Sin(angle) * (start.Y - pivot.Y) + pivot.Z;
+		double rotatedY = Math.Sin(angle) * (start.Z - pivot.Z) + Math.Cos(angle) * (start.Y - pivot.Y) + pivot.Y;
 		point.Z = rotatedZ;
 		point.Y = rotatedY;
 		point.X = start.X;
@@ -376,28 +376,28 @@ internal class StairBuilder
 	/// edge, re-interpolating their chamfer heights, and saves the plate. It returns whichever
 	/// end's DZ2 has the larger magnitude.
 	/// </summary>
-	private double AdjustEdgeChamfers(StairStep I, int Z)
+	private double AdjustEdgeChamfers(StairStep step, int side)
 	{
-		I.Plate.Select();
+		step.Plate.Select();
 		int firstIndex = 0;
 		int secondIndex = 1;
 		ContourPoint left = new ContourPoint();
 		ContourPoint right = new ContourPoint();
-		int count = I.Plate.Contour.ContourPoints.Count;
-		LineSegment axis = new LineSegment(new Point(I.PrimaryEdge.Point1), new Point(I.PrimaryEdge.Point2));
-		axis.Point1.Y -= 10 * Z;
-		axis.Point2.Y -= 10 * Z;
+		int count = step.Plate.Contour.ContourPoints.Count;
+		LineSegment axis = new LineSegment(new Point(step.PrimaryEdge.Point1), new Point(step.PrimaryEdge.Point2));
+		axis.Point1.Y -= 10 * side;
+		axis.Point2.Y -= 10 * side;
 		for (int index = 0; index < count; index++)
 		{
-			ContourPoint contourPoint = I.Plate.Contour.ContourPoints[index] as ContourPoint;
+			ContourPoint contourPoint = step.Plate.Contour.ContourPoints[index] as ContourPoint;
 			// Ends are matched in XY only. If no point matches, the index defaults of 0 and 1 are
 			// used.
-			if (cs_net_lib.Geo.CompareTwoPoints2D(contourPoint, I.PrimaryEdge.Point1))
+			if (cs_net_lib.Geo.CompareTwoPoints2D(contourPoint, step.PrimaryEdge.Point1))
 			{
 				firstIndex = index;
 				left = contourPoint;
 			}
-			else if (cs_net_lib.Geo.CompareTwoPoints2D(contourPoint, I.PrimaryEdge.Point2))
+			else if (cs_net_lib.Geo.CompareTwoPoints2D(contourPoint, step.PrimaryEdge.Point2))
 			{
 				secondIndex = index;
 				right = contourPoint;
@@ -412,38 +412,38 @@ internal class StairBuilder
 		{
 			if (secondIndex == count - 1)
 			{
-				leftNeighbour = I.Plate.Contour.ContourPoints[firstIndex - 1] as ContourPoint;
-				rightNeighbour = I.Plate.Contour.ContourPoints[0] as ContourPoint;
+				leftNeighbour = step.Plate.Contour.ContourPoints[firstIndex - 1] as ContourPoint;
+				rightNeighbour = step.Plate.Contour.ContourPoints[0] as ContourPoint;
 			}
 			else if (firstIndex == 0)
 			{
-				leftNeighbour = I.Plate.Contour.ContourPoints[count - 1] as ContourPoint;
-				rightNeighbour = I.Plate.Contour.ContourPoints[secondIndex + 1] as ContourPoint;
+				leftNeighbour = step.Plate.Contour.ContourPoints[count - 1] as ContourPoint;
+				rightNeighbour = step.Plate.Contour.ContourPoints[secondIndex + 1] as ContourPoint;
 			}
 			else
 			{
-				leftNeighbour = I.Plate.Contour.ContourPoints[firstIndex - 1] as ContourPoint;
-				rightNeighbour = I.Plate.Contour.ContourPoints[secondIndex + 1] as ContourPoint;
+				leftNeighbour = step.Plate.Contour.ContourPoints[firstIndex - 1] as ContourPoint;
+				rightNeighbour = step.Plate.Contour.ContourPoints[secondIndex + 1] as ContourPoint;
 			}
 		}
 		else if (firstIndex == count - 1)
 		{
-			leftNeighbour = I.Plate.Contour.ContourPoints[0] as ContourPoint;
-			rightNeighbour = I.Plate.Contour.ContourPoints[secondIndex - 1] as ContourPoint;
+			leftNeighbour = step.Plate.Contour.ContourPoints[0] as ContourPoint;
+			rightNeighbour = step.Plate.Contour.ContourPoints[secondIndex - 1] as ContourPoint;
 		}
 		else if (secondIndex == 0)
 		{
-			leftNeighbour = I.Plate.Contour.ContourPoints[firstIndex + 1] as ContourPoint;
-			rightNeighbour = I.Plate.Contour.ContourPoints[count - 1] as ContourPoint;
+			leftNeighbour = step.Plate.Contour.ContourPoints[firstIndex + 1] as ContourPoint;
+			rightNeighbour = step.Plate.Contour.ContourPoints[count - 1] as ContourPoint;
 		}
 		else
 		{
-			leftNeighbour = I.Plate.Contour.ContourPoints[firstIndex + 1] as ContourPoint;
-			rightNeighbour = I.Plate.Contour.ContourPoints[secondIndex - 1] as ContourPoint;
+			leftNeighbour = step.Plate.Contour.ContourPoints[firstIndex + 1] as ContourPoint;
+			rightNeighbour = step.Plate.Contour.ContourPoints[secondIndex - 1] as ContourPoint;
 		}
 		ProjectChamfer(left, leftNeighbour, axis);
 		ProjectChamfer(right, rightNeighbour, axis);
-		I.Plate.Modify();
+		step.Plate.Modify();
 		if (!(Math.Abs(left.Chamfer.DZ2) >= Math.Abs(right.Chamfer.DZ2)))
 		{
 			return right.Chamfer.DZ2;
