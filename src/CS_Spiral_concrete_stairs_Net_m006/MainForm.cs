@@ -515,8 +515,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
 			int i = 1;
 			while (i < tabs.TabCount) // always start with tab nr. 1
 			{
-				TabPage tabPage = tabs.TabPages[i];
-				tabs.SelectedTab = tabPage;
+				tabs.SelectedTab = tabs.TabPages[i];
 				i = i + 1;
 			}
 			// do last tab | tab 0
