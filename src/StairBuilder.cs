@@ -485,20 +485,20 @@ internal class StairBuilder
 		int previousIndex = STAIR.Count - 1;
 		bool firstFound = false;
 		bool secondFound = false;
-		Line line = new Line(new Point(stepLines[I].Point1.X, stepLines[I].Point1.Y, 0.0), new Point(stepLines[I].Point2.X, stepLines[I].Point2.Y, 0.0));
-		Line line2 = new Line(new Point(stepLines[I + 1].Point1.X, stepLines[I + 1].Point1.Y, 0.0), new Point(stepLines[I + 1].Point2.X, stepLines[I + 1].Point2.Y, 0.0));
+		Line firstLine = new Line(new Point(stepLines[I].Point1.X, stepLines[I].Point1.Y, 0.0), new Point(stepLines[I].Point2.X, stepLines[I].Point2.Y, 0.0));
+		Line secondLine = new Line(new Point(stepLines[I + 1].Point1.X, stepLines[I + 1].Point1.Y, 0.0), new Point(stepLines[I + 1].Point2.X, stepLines[I + 1].Point2.Y, 0.0));
 		// The pairs walked are (last, 0), then (0, 1), (1, 2) and so on, so the closing side is
 		// also tested.
 		for (int j = 0; j < STAIR.Count; j++)
 		{
-			Point point = new Point(STAIR[previousIndex].X, STAIR[previousIndex].Y, 0.0);
-			Point point2 = new Point(STAIR[j].X, STAIR[j].Y, 0.0);
-			if (cs_net_lib.Compare.ZR(cs_net_lib.Geo.GetDistancePointFromLine(point, line)) && cs_net_lib.Compare.ZR(cs_net_lib.Geo.GetDistancePointFromLine(point2, line)))
+			Point previousPoint = new Point(STAIR[previousIndex].X, STAIR[previousIndex].Y, 0.0);
+			Point currentPoint = new Point(STAIR[j].X, STAIR[j].Y, 0.0);
+			if (cs_net_lib.Compare.ZR(cs_net_lib.Geo.GetDistancePointFromLine(previousPoint, firstLine)) && cs_net_lib.Compare.ZR(cs_net_lib.Geo.GetDistancePointFromLine(currentPoint, firstLine)))
 			{
 				result = new LineSegment(new Point(STAIR[previousIndex]), new Point(STAIR[j]));
 				firstFound = true;
 			}
-			if (cs_net_lib.Compare.ZR(cs_net_lib.Geo.GetDistancePointFromLine(point, line2)) && cs_net_lib.Compare.ZR(cs_net_lib.Geo.GetDistancePointFromLine(point2, line2)))
+			if (cs_net_lib.Compare.ZR(cs_net_lib.Geo.GetDistancePointFromLine(previousPoint, secondLine)) && cs_net_lib.Compare.ZR(cs_net_lib.Geo.GetDistancePointFromLine(currentPoint, secondLine)))
 			{
 				secondEdge = new LineSegment(new Point(STAIR[previousIndex]), new Point(STAIR[j]));
 				secondFound = true;
