@@ -55,8 +55,8 @@ namespace CS_Spiral_concrete_stairs_Net_m006
 
 		// The name predicates pick the image combos of the group they are applied to in MainForm.
 		public bool NameContainsPrimary2(Control c) { return IsImageCombo(c, 8516); }     // primary group
-		public bool NameContainsSecondary2(Control c) { return IsImageCombo(c, 8498); }   // applied to the tertiary group
-		public bool NameContainsTertiary2(Control c) { return IsImageCombo(c, 8507); }    // applied to the secondary group
+		public bool NameContainsTertiary2(Control c) { return IsImageCombo(c, 8498); }    // applied to the tertiary group
+		public bool NameContainsSecondary2(Control c) { return IsImageCombo(c, 8507); }   // applied to the secondary group
 		public bool NameContainsQuaternary2(Control c) { return IsImageCombo(c, 8507); }  // applied to the secondary group
 		public bool NameContainsQuinary2(Control c) { return IsImageCombo(c, 8498); }     // applied to the tertiary group
 

@@ -458,14 +458,14 @@ namespace CS_Spiral_concrete_stairs_Net_m006
 				case ViewMode.bothOpenings_vertical:
 					secondaryControls.ForEach(ControlHandlers.Instance.DisableControlF2);
 					tertiaryControls.ForEach(ControlHandlers.Instance.EnableControlA2);
-					tertiaryControls.FindAll(ControlHandlers.Instance.NameContainsSecondary2).ForEach(ApplyStyleToControl);
+					tertiaryControls.FindAll(ControlHandlers.Instance.NameContainsTertiary2).ForEach(ApplyStyleToControl);
 					fourthText1.Enabled = true;
 					break;
 
 				case ViewMode.squareOpening_vertical_short:
 					secondaryControls.ForEach(ControlHandlers.Instance.EnableControlB2);
 					tertiaryControls.ForEach(ControlHandlers.Instance.DisableControlG2);
-					secondaryControls.FindAll(ControlHandlers.Instance.NameContainsTertiary2).ForEach(ApplyValidationToControl);
+					secondaryControls.FindAll(ControlHandlers.Instance.NameContainsSecondary2).ForEach(ApplyValidationToControl);
 					fourthText1.Enabled = true;
 					break;
 
