@@ -64,8 +64,7 @@ internal class StairBuilder
 		StepCoordinateSystems = new List<CoordinateSystem>();
 		foreach (ArrayList pair in pointsA)
 		{
-			LineSegment line = new LineSegment(pair[0] as Point, pair[1] as Point);
-			stepLines.Add(line);
+			stepLines.Add(new LineSegment(pair[0] as Point, pair[1] as Point));
 		}
 		SetDefaults();
 	}
@@ -86,19 +85,16 @@ internal class StairBuilder
 		List<Point> previousPoints = new List<Point>();
 		// This ordering, by the Z of each plate's first contour point, is the one the loop uses.
 		// Index 0 is the lowest step and the last index is the top.
-		List<ContourPlate> sortedPlates = (from plate in D
+		D = (from plate in D
 			orderby (plate.Contour.ContourPoints[0] as Point).Z
 			select plate).ToList();
-		D = sortedPlates;
 		for (int index = 0; index < D.Count; index++)
 		{
-			List<Point> collection = cs_net_lib.Geo.ConvertPolygon(new Tekla.Structures.Model.Polygon
+			stepPoints = cs_net_lib.Geo.ConvertPolygon(new Tekla.Structures.Model.Polygon
 			{
 				Points = D[index].Contour.ContourPoints
 			});
-			stepPoints = collection;
-			LineSegment foundEdge = FindStepEdges(stepPoints, index, out secondaryEdge);
-			primaryEdge = foundEdge;
+			primaryEdge = FindStepEdges(stepPoints, index, out secondaryEdge);
 			double height = 0.0;
 			StairStep.StepPosition position;
 			// The first step has no previous plate, so its rise comes from the settings (default
