@@ -73,10 +73,10 @@ internal class StairBuilder
 	/// Steps is indexed by the loop index below, so it must be empty on entry for Steps[index] to
 	/// be the step just added.
 	/// </summary>
-	internal void BuildSteps(List<ContourPlate> D)
+	internal void BuildSteps(List<ContourPlate> plates)
 	{
 		List<StairStep> chamferSteps = new List<StairStep>();
-		D = (from plate in D
+		plates = (from plate in plates
 			orderby plate.GetSolid().MaximumPoint.Z
 			select plate).ToList();
 		LineSegment primaryEdge = new LineSegment();
@@ -85,14 +85,14 @@ internal class StairBuilder
 		List<Point> previousPoints = new List<Point>();
 		// This ordering, by the Z of each plate's first contour point, is the one the loop uses.
 		// Index 0 is the lowest step and the last index is the top.
-		D = (from plate in D
+		plates = (from plate in plates
 			orderby (plate.Contour.ContourPoints[0] as Point).Z
 			select plate).ToList();
-		for (int index = 0; index < D.Count; index++)
+		for (int index = 0; index < plates.Count; index++)
 		{
 			stepPoints = cs_net_lib.Geo.ConvertPolygon(new Tekla.Structures.Model.Polygon
 			{
-				Points = D[index].Contour.ContourPoints
+				Points = plates[index].Contour.ContourPoints
 			});
 			primaryEdge = FindStepEdges(stepPoints, index, out secondaryEdge);
 			double height = 0.0;
@@ -109,7 +109,7 @@ internal class StairBuilder
 				position = StairStep.StepPosition.second;
 				height = GetHeightDifference(stepPoints, previousPoints);
 			}
-			else if (index == D.Count - 1)
+			else if (index == plates.Count - 1)
 			{
 				position = StairStep.StepPosition.top;
 				height = GetHeightDifference(stepPoints, previousPoints);
@@ -121,8 +121,8 @@ internal class StairBuilder
 			}
 			// Two separate StairStep objects are made. Chamfers are applied to the chamferSteps
 			// copies, while vertical hits and faces are stored on the Steps copies.
-			chamferSteps.Add(new StairStep(D[index], height, position, primaryEdge, stepPoints, secondaryEdge));
-			Steps.Add(new StairStep(D[index], height, position, primaryEdge, stepPoints, secondaryEdge));
+			chamferSteps.Add(new StairStep(plates[index], height, position, primaryEdge, stepPoints, secondaryEdge));
+			Steps.Add(new StairStep(plates[index], height, position, primaryEdge, stepPoints, secondaryEdge));
 			previousPoints = stepPoints;
 			LineSolidIntersect lineSolidIntersect = new LineSolidIntersect(model);
 			// A vertical line from Z -10000 to 10000 through each outline point is intersected
@@ -146,7 +146,7 @@ internal class StairBuilder
 		}
 		// The cut runs only after all plates are classified. A ChamferSettings of 0 leaves the
 		// plates uncut.
-		if (D.Count <= 0 || pluginData.ChamferSettings == 0)
+		if (plates.Count <= 0 || pluginData.ChamferSettings == 0)
 		{
 			return;
 		}
