@@ -504,7 +504,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
 			this.fifthButton.Click += new EventHandler(this.ConvertAttributes);
 			this.secondCombo2.SelectedIndexChanged += new EventHandler(this.UpdateSxEnabled);
 			this.secondCombo3.SelectedIndexChanged += new EventHandler(this.UpdateSwStEnabled);
-			this.fourthCombo1.SelectedIndexChanged += new EventHandler(this.UpdateSecondTabVisibility);
+			this.fourthCombo1.SelectedIndexChanged += new EventHandler(this.UpdateFirstStepOptionVisibility);
 			this.fourthCombo2.SelectedIndexChanged += new EventHandler(this.ApplyViewModeChanged);
 			foreach (ImageListComboBox chamferType in new ImageListComboBox[] { fourthImageComboE, fourthImageComboF,
 				fourthImageComboG, fourthImageComboH, fourthImageComboI, fourthImageComboJ, fourthImageComboK,

@@ -390,7 +390,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
 			base.SetAttributeValue(fifthText1, rebarSettings.BendingRadius);
 		}
 
-		private void UpdateSecondTabVisibility(object sender, EventArgs e)
+		private void UpdateFirstStepOptionVisibility(object sender, EventArgs e)
 		{
 			// Index 0 shows one set of controls and hides the other, index 1 does the reverse; any
 			// other index leaves visibility unchanged, so both sets keep their last state.
