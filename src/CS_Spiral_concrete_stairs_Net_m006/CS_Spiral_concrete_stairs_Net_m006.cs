@@ -147,7 +147,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
         private Assembly AssemblyPt1 = new Assembly();
         private Weld weld1 = new Weld();
         private ArrayList ptCollTmp = new ArrayList();
-        private double dyTemp = 1.7976931348623157E+308;
+        private double dyTemp = double.MaxValue;
         #endregion
         #region Properties
         /// <summary>
@@ -1174,7 +1174,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                             edgePoint.Chamfer.DZ1 = 0d;
                             // Default underside depth of 50, kept when no cut plane or edge
                             // crossing is found.
-                            edgePoint.Chamfer.DZ2 = -50d;
+                            edgePoint.Chamfer.DZ2 = DEFAULT;
                             if (!cornerReached && cs_net_lib.Compare.GT(Distance.PointToPoint(cp2, edgePoint), 2d) && cs_net_lib.Compare.GT(Distance.PointToPoint(cp3, edgePoint), 2d) && cs_net_lib.Compare.GT(Distance.PointToPoint(cp1, edgePoint), 2d) && cs_net_lib.Compare.GT(Distance.PointToPoint(cp4, edgePoint), 2d))
                             {
                                 Vector edgeDir = new Vector(edgePoint - p1);
