@@ -135,10 +135,10 @@ namespace CS_Spiral_concrete_stairs_Net_m006
         /// Step lines picked by the user
         /// </summary>
         private ArrayList OtherPts = new ArrayList();
-        private ArrayList plateLT = new ArrayList();
-        private ArrayList plateRT = new ArrayList();
-        private ArrayList ptsLT = new ArrayList();
-        private ArrayList ptsRT = new ArrayList();
+        private ArrayList plateEdges = new ArrayList();
+        private ArrayList remainingEdges = new ArrayList();
+        private ArrayList plateCorners = new ArrayList();
+        private ArrayList remainingCorners = new ArrayList();
         private ArrayList HuteLT = new ArrayList();
         private ArrayList HuteRT = new ArrayList();
         private ArrayList horHuteLT = new ArrayList();
@@ -399,26 +399,26 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                 }
                 hutePointsRet.Add(hutePointAL[i] as Point);
             }
-            // The same kept corners start both lists; ptsRT is used up later as corners are
+            // The same kept corners start both lists; remainingCorners is used up later as corners are
             // assigned to edges.
-            ptsLT.AddRange(hutePointsRet);
-            ptsRT.AddRange(hutePointsRet);
+            plateCorners.AddRange(hutePointsRet);
+            remainingCorners.AddRange(hutePointsRet);
             // Closed outline in plan: segment i runs from corner i to corner i+1, and the last
-            // one closes back to corner 0. plateLT stays whole for look-ups, while plateRT
+            // one closes back to corner 0. plateEdges stays whole for look-ups, while remainingEdges
             // loses edges as they are used.
             for (int i = 0; i < hutePointsRet.Count; i++)
             {
                 if (i < hutePointsRet.Count - 1)
-                    plateLT.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[i + 1] as Point).X, (hutePointsRet[i + 1] as Point).Y)));
+                    plateEdges.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[i + 1] as Point).X, (hutePointsRet[i + 1] as Point).Y)));
                 else
-                    plateLT.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[0] as Point).X, (hutePointsRet[0] as Point).Y)));
+                    plateEdges.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[0] as Point).X, (hutePointsRet[0] as Point).Y)));
             }
             for (int i = 0; i < hutePointsRet.Count; i++)
             {
                 if (i < hutePointsRet.Count - 1)
-                    plateRT.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[i + 1] as Point).X, (hutePointsRet[i + 1] as Point).Y)));
+                    remainingEdges.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[i + 1] as Point).X, (hutePointsRet[i + 1] as Point).Y)));
                 else
-                    plateRT.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[0] as Point).X, (hutePointsRet[0] as Point).Y)));
+                    remainingEdges.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[0] as Point).X, (hutePointsRet[0] as Point).Y)));
             }
             // the first step line lies on the plate edge that is left out of the contour
             if (FindRemainingSegmentIndex((allPointsAL[0] as ArrayList)[0] as Point) >= 0 && FindRemainingSegmentIndex((allPointsAL[0] as ArrayList)[1] as Point) >= 0)
@@ -426,8 +426,8 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                 LineSegment tempRefLine = new LineSegment();
                 Point otherRefPntP1 = (allPointsAL[0] as ArrayList)[0] as Point;
                 Point otherRefPntP2 = (allPointsAL[0] as ArrayList)[1] as Point;
-                LineSegment leftRefLine = plateLT[FindRemainingSegmentIndex(otherRefPntP1)] as LineSegment;
-                LineSegment rightRefLine = plateLT[FindRemainingSegmentIndex(otherRefPntP2)] as LineSegment;
+                LineSegment leftRefLine = plateEdges[FindRemainingSegmentIndex(otherRefPntP1)] as LineSegment;
+                LineSegment rightRefLine = plateEdges[FindRemainingSegmentIndex(otherRefPntP2)] as LineSegment;
                 // bool is set to true since we need to search for either left or right line segments
                 bool searchRefLine = true;
                 // An edge holding both ends, within the 2-unit tolerance used throughout, is
@@ -449,33 +449,33 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                 {
                     if (GetConnectingSegments(leftRefLine, rightRefLine).Count == 1)
                     {
-                        tempRefLine = plateLT[(int)GetConnectingSegments(leftRefLine, rightRefLine)[0]] as LineSegment;
+                        tempRefLine = plateEdges[(int)GetConnectingSegments(leftRefLine, rightRefLine)[0]] as LineSegment;
                         searchRefLine = false;
                     }
                     if (GetConnectingSegments(leftRefLine, rightRefLine).Count == 2)
                     {
                         ArrayList indexAL = GetConnectingSegments(leftRefLine, rightRefLine);
-                        if (Distance.PointToLineSegment(otherRefPntP1, plateLT[(int)indexAL[0]] as LineSegment) + Distance.PointToLineSegment(otherRefPntP2, plateLT[(int)indexAL[0]] as LineSegment) < Distance.PointToLineSegment(otherRefPntP1, plateLT[(int)indexAL[1]] as LineSegment) + Distance.PointToLineSegment(otherRefPntP2, plateLT[(int)indexAL[1]] as LineSegment))
-                            tempRefLine = plateLT[(int)indexAL[0]] as LineSegment;
+                        if (Distance.PointToLineSegment(otherRefPntP1, plateEdges[(int)indexAL[0]] as LineSegment) + Distance.PointToLineSegment(otherRefPntP2, plateEdges[(int)indexAL[0]] as LineSegment) < Distance.PointToLineSegment(otherRefPntP1, plateEdges[(int)indexAL[1]] as LineSegment) + Distance.PointToLineSegment(otherRefPntP2, plateEdges[(int)indexAL[1]] as LineSegment))
+                            tempRefLine = plateEdges[(int)indexAL[0]] as LineSegment;
                         else
-                            tempRefLine = plateLT[(int)indexAL[1]] as LineSegment;
+                            tempRefLine = plateEdges[(int)indexAL[1]] as LineSegment;
                         searchRefLine = false;
                     }
                 }
                 // The first step's edge is taken out of the remaining edges and its ends are
                 // kept in ptStTmp1 and ptStTmp2. Those ends later decide which end of a side
                 // edge counts as the far corner.
-                if (!searchRefLine && FindSegment(tempRefLine, plateRT) >= 0)
+                if (!searchRefLine && FindSegment(tempRefLine, remainingEdges) >= 0)
                 {
-                    plateRT.RemoveAt(FindSegment(tempRefLine, plateRT));
-                    if (FindPointIndex(ptsRT, tempRefLine.Point1) >= 0)
+                    remainingEdges.RemoveAt(FindSegment(tempRefLine, remainingEdges));
+                    if (FindPointIndex(remainingCorners, tempRefLine.Point1) >= 0)
                     {
-                        ptsRT.RemoveAt(FindPointIndex(ptsRT, tempRefLine.Point1));
+                        remainingCorners.RemoveAt(FindPointIndex(remainingCorners, tempRefLine.Point1));
                         ptStTmp1 = new Point(tempRefLine.Point1.X, tempRefLine.Point1.Y);
                     }
-                    if (FindPointIndex(ptsRT, tempRefLine.Point2) >= 0)
+                    if (FindPointIndex(remainingCorners, tempRefLine.Point2) >= 0)
                     {
-                        ptsRT.RemoveAt(FindPointIndex(ptsRT, tempRefLine.Point2));
+                        remainingCorners.RemoveAt(FindPointIndex(remainingCorners, tempRefLine.Point2));
                         ptStTmp2 = new Point(tempRefLine.Point2.X, tempRefLine.Point2.Y);
                     }
                 }
@@ -511,18 +511,18 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                 // allPointsAL and pointCollect1 hold the same lists.
                 ArrayList pointCollect1 = SetStepLevels(allPointsAL);
                 ptCollTmp = pointCollect1;
-                // This walk removes edges from plateRT, which is why plateRT is rebuilt in
+                // This walk removes edges from remainingEdges, which is why remainingEdges is rebuilt in
                 // full just below.
                 ArrayList localTempLT = GetBoundarySegments(pointCollect1);
-                if (FindSegment(new LineSegment(new Point(((pointCollect1[0] as ArrayList)[0] as Point).X, ((pointCollect1[0] as ArrayList)[0] as Point).Y), new Point(((pointCollect1[0] as ArrayList)[1] as Point).X, ((pointCollect1[0] as ArrayList)[1] as Point).Y)), plateRT) >= 0)
-                    plateRT.RemoveAt(FindSegment(new LineSegment(new Point(((pointCollect1[0] as ArrayList)[0] as Point).X, ((pointCollect1[0] as ArrayList)[0] as Point).Y), new Point(((pointCollect1[0] as ArrayList)[1] as Point).X, ((pointCollect1[0] as ArrayList)[1] as Point).Y)), plateRT));
-                plateRT = new ArrayList();
+                if (FindSegment(new LineSegment(new Point(((pointCollect1[0] as ArrayList)[0] as Point).X, ((pointCollect1[0] as ArrayList)[0] as Point).Y), new Point(((pointCollect1[0] as ArrayList)[1] as Point).X, ((pointCollect1[0] as ArrayList)[1] as Point).Y)), remainingEdges) >= 0)
+                    remainingEdges.RemoveAt(FindSegment(new LineSegment(new Point(((pointCollect1[0] as ArrayList)[0] as Point).X, ((pointCollect1[0] as ArrayList)[0] as Point).Y), new Point(((pointCollect1[0] as ArrayList)[1] as Point).X, ((pointCollect1[0] as ArrayList)[1] as Point).Y)), remainingEdges));
+                remainingEdges = new ArrayList();
                 for (int i = 0; i < hutePointsRet.Count; i++)
                 {
                     if (i < hutePointsRet.Count - 1)
-                        plateRT.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[i + 1] as Point).X, (hutePointsRet[i + 1] as Point).Y)));
+                        remainingEdges.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[i + 1] as Point).X, (hutePointsRet[i + 1] as Point).Y)));
                     else
-                        plateRT.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[0] as Point).X, (hutePointsRet[0] as Point).Y)));
+                        remainingEdges.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[0] as Point).X, (hutePointsRet[0] as Point).Y)));
                 }
                 // The end of each line that lies on the walked boundary becomes item 0.
                 ArrayList huteLT = OrderStepLines(pointCollect1, localTempLT);
@@ -556,13 +556,13 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                     }
                 }
                 // Edges of the left side
-                HuteLT = BuildEdgeSegments(huteLT, 0, ref ptsRT);
+                HuteLT = BuildEdgeSegments(huteLT, 0, ref remainingCorners);
                 // Must run before ExtendSingleSegments, which only touches lists that still
                 // hold a single segment.
                 horHuteLT = SplitAtCorners(ref HuteLT, hutePointsRet);
                 ExtendSingleSegments(ref HuteLT);
                 // Edges of the right side
-                HuteRT = BuildEdgeSegments(huteLT, 1, ref ptsRT);
+                HuteRT = BuildEdgeSegments(huteLT, 1, ref remainingCorners);
                 horHuteRT = SplitAtCorners(ref HuteRT, hutePointsRet);
                 ExtendSingleSegments(ref HuteRT);
                 CreateSteps(huteLT, MPlate);
@@ -774,9 +774,9 @@ namespace CS_Spiral_concrete_stairs_Net_m006
             Point secondEnd = new Point(second.Point2.X, second.Point2.Y);
             // An edge counts when it touches either end of the first segment and either end of the
             // second, within 2 units.
-            for (int i = 0; i < plateLT.Count; i++)
+            for (int i = 0; i < plateEdges.Count; i++)
             {
-                LineSegment edge = plateLT[i] as LineSegment;
+                LineSegment edge = plateEdges[i] as LineSegment;
                 bool touchesFirst = cs_net_lib.Compare.LT(Distance.PointToLineSegment(firstStart, edge), 2d) || cs_net_lib.Compare.LT(Distance.PointToLineSegment(firstEnd, edge), 2d);
                 if (!touchesFirst)
                     continue;
@@ -792,9 +792,9 @@ namespace CS_Spiral_concrete_stairs_Net_m006
         {
             int index = -1;
             // Returns the last matching edge, not the first, or -1 when none matches.
-            for (int i = 0; i < plateRT.Count; i++)
+            for (int i = 0; i < remainingEdges.Count; i++)
             {
-                if (cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(point.X, point.Y), plateRT[i] as LineSegment), 2d))
+                if (cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(point.X, point.Y), remainingEdges[i] as LineSegment), 2d))
                     index = i;
             }
             return index;
@@ -861,15 +861,15 @@ namespace CS_Spiral_concrete_stairs_Net_m006
             LineSegment current = new LineSegment();
             // The start edge is the last plate edge through the first line's first end that is not
             // parallel to that line.
-            for (int i = 0; i < plateLT.Count; i++)
+            for (int i = 0; i < plateEdges.Count; i++)
             {
-                if (cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(lineStart.X, lineStart.Y), plateLT[i] as LineSegment), 2d)
-                    && !Parallel.LineSegmentToLineSegment(plateLT[i] as LineSegment, new LineSegment(new Point(lineStart.X, lineStart.Y), new Point(lineEnd.X, lineEnd.Y))))
-                    current = plateLT[i] as LineSegment;
+                if (cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(lineStart.X, lineStart.Y), plateEdges[i] as LineSegment), 2d)
+                    && !Parallel.LineSegmentToLineSegment(plateEdges[i] as LineSegment, new LineSegment(new Point(lineStart.X, lineStart.Y), new Point(lineEnd.X, lineEnd.Y))))
+                    current = plateEdges[i] as LineSegment;
             }
             chain.Add(current);
             // Throws when the start edge is no longer among the remaining edges.
-            plateRT.RemoveAt(FindSegment(current, plateRT));
+            remainingEdges.RemoveAt(FindSegment(current, remainingEdges));
             ArrayList lastLine = stepLines[stepLines.Count - 1] as ArrayList;
             // Walks the remaining edges, taking and removing each one that touches the current
             // edge, until the newest edge reaches either end of the last line. If no edge
@@ -881,15 +881,15 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                 Point currentEnd = current.Point2;
                 if (FindRemainingSegmentIndex(currentStart) >= 0)
                 {
-                    chain.Add(plateRT[FindRemainingSegmentIndex(currentStart)] as LineSegment);
-                    current = plateRT[FindRemainingSegmentIndex(currentStart)] as LineSegment;
-                    plateRT.RemoveAt(FindRemainingSegmentIndex(currentStart));
+                    chain.Add(remainingEdges[FindRemainingSegmentIndex(currentStart)] as LineSegment);
+                    current = remainingEdges[FindRemainingSegmentIndex(currentStart)] as LineSegment;
+                    remainingEdges.RemoveAt(FindRemainingSegmentIndex(currentStart));
                 }
                 else if (FindRemainingSegmentIndex(currentEnd) >= 0)
                 {
-                    chain.Add(plateRT[FindRemainingSegmentIndex(currentEnd)] as LineSegment);
-                    current = plateRT[FindRemainingSegmentIndex(currentEnd)] as LineSegment;
-                    plateRT.RemoveAt(FindRemainingSegmentIndex(currentEnd));
+                    chain.Add(remainingEdges[FindRemainingSegmentIndex(currentEnd)] as LineSegment);
+                    current = remainingEdges[FindRemainingSegmentIndex(currentEnd)] as LineSegment;
+                    remainingEdges.RemoveAt(FindRemainingSegmentIndex(currentEnd));
                 }
             }
             for (int i = 0; i < chain.Count; i++)
@@ -1025,17 +1025,17 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                 // step's edge.
                 if (i == 0)
                 {
-                    if (FindSegment(new LineSegment(p1, p2), plateRT) >= 0)
-                        plateRT.RemoveAt(FindSegment(new LineSegment(p1, p2), plateRT));
-                    for (int k = 0; k < plateLT.Count; k++)
+                    if (FindSegment(new LineSegment(p1, p2), remainingEdges) >= 0)
+                        remainingEdges.RemoveAt(FindSegment(new LineSegment(p1, p2), remainingEdges));
+                    for (int k = 0; k < plateEdges.Count; k++)
                     {
-                        if (cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(p1.X, p1.Y), plateLT[k] as LineSegment), 2d) && !Parallel.LineSegmentToLineSegment(plateLT[k] as LineSegment, new LineSegment(new Point(p1.X, p1.Y), new Point(p2.X, p2.Y))))
-                            leftSide = plateLT[k] as LineSegment;
+                        if (cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(p1.X, p1.Y), plateEdges[k] as LineSegment), 2d) && !Parallel.LineSegmentToLineSegment(plateEdges[k] as LineSegment, new LineSegment(new Point(p1.X, p1.Y), new Point(p2.X, p2.Y))))
+                            leftSide = plateEdges[k] as LineSegment;
                     }
-                    for (int k = 0; k < plateLT.Count; k++)
+                    for (int k = 0; k < plateEdges.Count; k++)
                     {
-                        if (cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(p2.X, p2.Y), plateLT[k] as LineSegment), 2d) && !Parallel.LineSegmentToLineSegment(plateLT[k] as LineSegment, new LineSegment(new Point(p1.X, p1.Y), new Point(p2.X, p2.Y))))
-                            rightSide = plateLT[k] as LineSegment;
+                        if (cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(p2.X, p2.Y), plateEdges[k] as LineSegment), 2d) && !Parallel.LineSegmentToLineSegment(plateEdges[k] as LineSegment, new LineSegment(new Point(p1.X, p1.Y), new Point(p2.X, p2.Y))))
+                            rightSide = plateEdges[k] as LineSegment;
                     }
                     leftLine = new Line(leftSide.Point1, leftSide.Point2);
                     rightLine = new Line(rightSide.Point1, rightSide.Point2);
@@ -1138,7 +1138,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                         ArrayList rightCorners = new ArrayList();
                         LineSegment plateSegment = new LineSegment();
                         if (FindRemainingSegmentIndex(rightPrev) >= 0 && FindRemainingSegmentIndex(rightPrev) >= 0)
-                            plateRT.RemoveAt(FindRemainingSegmentIndex(rightPrev));
+                            remainingEdges.RemoveAt(FindRemainingSegmentIndex(rightPrev));
                         rightPrev = p2;
                         ContourPoint edgePoint = new ContourPoint();
                         bool cornerReached = false;
@@ -1166,10 +1166,10 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                         {
                             if (FindRemainingSegmentIndex(rightCorner) < 0)
                                 break;
-                            plateSegment = plateRT[FindRemainingSegmentIndex(rightCorner)] as LineSegment;
+                            plateSegment = remainingEdges[FindRemainingSegmentIndex(rightCorner)] as LineSegment;
                             // Each walked edge is removed, so later steps start from the next
                             // edge.
-                            plateRT.RemoveAt(FindSegment(plateSegment, plateRT));
+                            remainingEdges.RemoveAt(FindSegment(plateSegment, remainingEdges));
                             edgePoint = new ContourPoint(new Point(rightCorner.X, rightCorner.Y, locZ), new Chamfer(0d, 0d, Chamfer.ChamferTypeEnum.CHAMFER_NONE));
                             edgePoint.Chamfer.DZ1 = 0d;
                             // Default underside depth of 50, kept when no cut plane or edge
@@ -1248,7 +1248,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                         ArrayList leftCorners = new ArrayList();
                         LineSegment plateSegment = new LineSegment();
                         if (FindRemainingSegmentIndex(leftPrev) >= 0)
-                            plateRT.RemoveAt(FindRemainingSegmentIndex(leftPrev));
+                            remainingEdges.RemoveAt(FindRemainingSegmentIndex(leftPrev));
                         leftPrev = p1;
                         ContourPoint edgePoint = new ContourPoint();
                         Point cornerStart = new Point(leftCorner.X, leftCorner.Y, leftCorner.Z);
@@ -1256,8 +1256,8 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                         {
                             if (FindRemainingSegmentIndex(leftCorner) < 0)
                                 break;
-                            plateSegment = plateRT[FindRemainingSegmentIndex(leftCorner)] as LineSegment;
-                            plateRT.RemoveAt(FindSegment(plateSegment, plateRT));
+                            plateSegment = remainingEdges[FindRemainingSegmentIndex(leftCorner)] as LineSegment;
+                            remainingEdges.RemoveAt(FindSegment(plateSegment, remainingEdges));
                             edgePoint = new ContourPoint(new Point(leftCorner.X, leftCorner.Y, locZ), new Chamfer(0d, 0d, Chamfer.ChamferTypeEnum.CHAMFER_NONE));
                             edgePoint.Chamfer.DZ1 = 0d;
                             Vector edgeDir = new Vector(edgePoint - p2);
@@ -1915,10 +1915,10 @@ namespace CS_Spiral_concrete_stairs_Net_m006
             // Points used as this piece's ends are taken out of the shared corner list.
             RemovePoints(ref points, new Point[] { start, end });
             int segmentIndex = -1;
-            for (int i = 0; i < plateLT.Count; i++)
+            for (int i = 0; i < plateEdges.Count; i++)
             {
-                if (cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(start.X, start.Y), plateLT[i] as LineSegment), 2d)
-                    && cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(end.X, end.Y), plateLT[i] as LineSegment), 2d))
+                if (cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(start.X, start.Y), plateEdges[i] as LineSegment), 2d)
+                    && cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(end.X, end.Y), plateEdges[i] as LineSegment), 2d))
                 {
                     segmentIndex = i;
                     break;
@@ -1970,9 +1970,9 @@ namespace CS_Spiral_concrete_stairs_Net_m006
             {
                 segStart = new Point(lastSegment.Point1.X, lastSegment.Point1.Y);
                 segEnd = new Point(lastSegment.Point2.X, lastSegment.Point2.Y);
-                for (int i = 0; i < plateLT.Count; i++)
+                for (int i = 0; i < plateEdges.Count; i++)
                 {
-                    LineSegment plateSegment = plateLT[i] as LineSegment;
+                    LineSegment plateSegment = plateEdges[i] as LineSegment;
                     if (cs_net_lib.Compare.LT(Distance.PointToLineSegment(segEnd, plateSegment), 2d) && cs_net_lib.Compare.LT(Distance.PointToLineSegment(segStart, plateSegment), 2d))
                     {
                         segStart = plateSegment.Point1;
@@ -1997,9 +1997,9 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                 {
                     Point plateCorner = new Point();
                     double best = double.MaxValue;
-                    for (int i = 0; i < plateLT.Count; i++)
+                    for (int i = 0; i < plateEdges.Count; i++)
                     {
-                        LineSegment plateSegment = plateLT[i] as LineSegment;
+                        LineSegment plateSegment = plateEdges[i] as LineSegment;
                         Line guide = new Line(new Point(segStart.X, segStart.Y), new Point(segEnd.X, segEnd.Y));
                         LineSegment flatSegment = new LineSegment(new Point(plateSegment.Point1.X, plateSegment.Point1.Y), new Point(plateSegment.Point2.X, plateSegment.Point2.Y));
                         double startDist = Distance.PointToLineSegment(new Point(start.X, start.Y), flatSegment);
@@ -2032,7 +2032,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
             {
                 ArrayList remaining = new ArrayList();
                 LineSegment adjacent = new LineSegment();
-                remaining.AddRange(plateLT);
+                remaining.AddRange(plateEdges);
                 int found = FindSegment(new LineSegment(ptStTmp1, ptStTmp2), remaining);
                 if (found >= 0)
                     remaining.RemoveAt(found);
@@ -2074,7 +2074,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
             refLine = new Line(new Point(start.X, start.Y), new Point(end.X, end.Y));
             // Recursion depth is capped at the number of plate edges.
             depth = depth + 1;
-            if (depth < plateLT.Count)
+            if (depth < plateEdges.Count)
                 TraceEdge(stepLines, ref points, side, ref start, ref end, index, ref result, ref depth, lineCount, ref current, ref refLine, ref lastSegment);
         }
         /// <summary>
@@ -2219,9 +2219,9 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                 if (!cs_net_lib.Compare.GT(Distance.PointToPoint(edgePoint, stepEnd), 2d))
                     continue;
                 int index = -1;
-                for (int i = 0; i < plateLT.Count; i++)
+                for (int i = 0; i < plateEdges.Count; i++)
                 {
-                    if (cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(edgePoint.X, edgePoint.Y), plateLT[i] as LineSegment), 2d))
+                    if (cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(edgePoint.X, edgePoint.Y), plateEdges[i] as LineSegment), 2d))
                         index = i;
                 }
                 // Only points on some plate edge are added.
