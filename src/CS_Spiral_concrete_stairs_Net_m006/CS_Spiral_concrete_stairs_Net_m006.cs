@@ -129,8 +129,8 @@ namespace CS_Spiral_concrete_stairs_Net_m006
         /// The SetPlane command
         /// </summary>
         private SetPlane OperationCommand;
-        private Point ptStTmp1 = new Point();
-        private Point ptStTmp2 = new Point();
+        private Point firstEdgeStart = new Point();
+        private Point firstEdgeEnd = new Point();
         /// <summary>
         /// Step lines picked by the user
         /// </summary>
@@ -423,7 +423,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
             // the first step line lies on the plate edge that is left out of the contour
             if (FindRemainingSegmentIndex((allPointsAL[0] as ArrayList)[0] as Point) >= 0 && FindRemainingSegmentIndex((allPointsAL[0] as ArrayList)[1] as Point) >= 0)
             {
-                LineSegment tempRefLine = new LineSegment();
+                LineSegment firstEdge = new LineSegment();
                 Point otherRefPntP1 = (allPointsAL[0] as ArrayList)[0] as Point;
                 Point otherRefPntP2 = (allPointsAL[0] as ArrayList)[1] as Point;
                 LineSegment leftRefLine = plateEdges[FindRemainingSegmentIndex(otherRefPntP1)] as LineSegment;
@@ -434,12 +434,12 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                 // the edge the first step line runs along.
                 if (cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(otherRefPntP1.X, otherRefPntP1.Y), leftRefLine), 2) && cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(otherRefPntP2.X, otherRefPntP2.Y), leftRefLine), 2))
                 {
-                    tempRefLine = leftRefLine;
+                    firstEdge = leftRefLine;
                     searchRefLine = false;
                 }
                 if (cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(otherRefPntP1.X, otherRefPntP1.Y), rightRefLine), 2) && cs_net_lib.Compare.LT(Distance.PointToLineSegment(new Point(otherRefPntP2.X, otherRefPntP2.Y), rightRefLine), 2))
                 {
-                    tempRefLine = rightRefLine;
+                    firstEdge = rightRefLine;
                     searchRefLine = false;
                 }
                 // When neither end edge holds the whole line, it is looked for among the edges
@@ -449,34 +449,34 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                 {
                     if (GetConnectingSegments(leftRefLine, rightRefLine).Count == 1)
                     {
-                        tempRefLine = plateEdges[(int)GetConnectingSegments(leftRefLine, rightRefLine)[0]] as LineSegment;
+                        firstEdge = plateEdges[(int)GetConnectingSegments(leftRefLine, rightRefLine)[0]] as LineSegment;
                         searchRefLine = false;
                     }
                     if (GetConnectingSegments(leftRefLine, rightRefLine).Count == 2)
                     {
                         ArrayList indexAL = GetConnectingSegments(leftRefLine, rightRefLine);
                         if (Distance.PointToLineSegment(otherRefPntP1, plateEdges[(int)indexAL[0]] as LineSegment) + Distance.PointToLineSegment(otherRefPntP2, plateEdges[(int)indexAL[0]] as LineSegment) < Distance.PointToLineSegment(otherRefPntP1, plateEdges[(int)indexAL[1]] as LineSegment) + Distance.PointToLineSegment(otherRefPntP2, plateEdges[(int)indexAL[1]] as LineSegment))
-                            tempRefLine = plateEdges[(int)indexAL[0]] as LineSegment;
+                            firstEdge = plateEdges[(int)indexAL[0]] as LineSegment;
                         else
-                            tempRefLine = plateEdges[(int)indexAL[1]] as LineSegment;
+                            firstEdge = plateEdges[(int)indexAL[1]] as LineSegment;
                         searchRefLine = false;
                     }
                 }
                 // The first step's edge is taken out of the remaining edges and its ends are
-                // kept in ptStTmp1 and ptStTmp2. Those ends later decide which end of a side
+                // kept in firstEdgeStart and firstEdgeEnd. Those ends later decide which end of a side
                 // edge counts as the far corner.
-                if (!searchRefLine && FindSegment(tempRefLine, remainingEdges) >= 0)
+                if (!searchRefLine && FindSegment(firstEdge, remainingEdges) >= 0)
                 {
-                    remainingEdges.RemoveAt(FindSegment(tempRefLine, remainingEdges));
-                    if (FindPointIndex(remainingCorners, tempRefLine.Point1) >= 0)
+                    remainingEdges.RemoveAt(FindSegment(firstEdge, remainingEdges));
+                    if (FindPointIndex(remainingCorners, firstEdge.Point1) >= 0)
                     {
-                        remainingCorners.RemoveAt(FindPointIndex(remainingCorners, tempRefLine.Point1));
-                        ptStTmp1 = new Point(tempRefLine.Point1.X, tempRefLine.Point1.Y);
+                        remainingCorners.RemoveAt(FindPointIndex(remainingCorners, firstEdge.Point1));
+                        firstEdgeStart = new Point(firstEdge.Point1.X, firstEdge.Point1.Y);
                     }
-                    if (FindPointIndex(remainingCorners, tempRefLine.Point2) >= 0)
+                    if (FindPointIndex(remainingCorners, firstEdge.Point2) >= 0)
                     {
-                        remainingCorners.RemoveAt(FindPointIndex(remainingCorners, tempRefLine.Point2));
-                        ptStTmp2 = new Point(tempRefLine.Point2.X, tempRefLine.Point2.Y);
+                        remainingCorners.RemoveAt(FindPointIndex(remainingCorners, firstEdge.Point2));
+                        firstEdgeEnd = new Point(firstEdge.Point2.X, firstEdge.Point2.Y);
                     }
                 }
             }
@@ -1041,9 +1041,9 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                     rightLine = new Line(rightSide.Point1, rightSide.Point2);
                     leftCorner = leftSide.Point2;
                     rightCorner = rightSide.Point2;
-                    if (Distance.PointToLineSegment(new Point(leftSide.Point2.X, leftSide.Point2.Y), new LineSegment(ptStTmp1, ptStTmp2)) < Distance.PointToLineSegment(new Point(leftSide.Point1.X, leftSide.Point1.Y), new LineSegment(ptStTmp1, ptStTmp2)))
+                    if (Distance.PointToLineSegment(new Point(leftSide.Point2.X, leftSide.Point2.Y), new LineSegment(firstEdgeStart, firstEdgeEnd)) < Distance.PointToLineSegment(new Point(leftSide.Point1.X, leftSide.Point1.Y), new LineSegment(firstEdgeStart, firstEdgeEnd)))
                         leftCorner = leftSide.Point1;
-                    if (Distance.PointToLineSegment(new Point(rightSide.Point2.X, rightSide.Point2.Y), new LineSegment(ptStTmp1, ptStTmp2)) < Distance.PointToLineSegment(new Point(rightSide.Point1.X, rightSide.Point1.Y), new LineSegment(ptStTmp1, ptStTmp2)))
+                    if (Distance.PointToLineSegment(new Point(rightSide.Point2.X, rightSide.Point2.Y), new LineSegment(firstEdgeStart, firstEdgeEnd)) < Distance.PointToLineSegment(new Point(rightSide.Point1.X, rightSide.Point1.Y), new LineSegment(firstEdgeStart, firstEdgeEnd)))
                         rightCorner = rightSide.Point1;
                 }
                 ContourPoint cp1 = new ContourPoint(p1, new Chamfer(0d, 0d, Chamfer.ChamferTypeEnum.CHAMFER_NONE));
@@ -2033,7 +2033,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                 ArrayList remaining = new ArrayList();
                 LineSegment adjacent = new LineSegment();
                 remaining.AddRange(plateEdges);
-                int found = FindSegment(new LineSegment(ptStTmp1, ptStTmp2), remaining);
+                int found = FindSegment(new LineSegment(firstEdgeStart, firstEdgeEnd), remaining);
                 if (found >= 0)
                     remaining.RemoveAt(found);
                 found = FindSegment(new LineSegment(start, start), remaining);
