@@ -88,7 +88,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
         /// <summary>
         /// Depth of the step plates
         /// </summary>
-        private double lowestZ;
+        private double plateDepth;
         /// <summary>
         /// General first step offset
         /// </summary>
@@ -273,7 +273,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
             if (TSData.lastStepBoxValue != cs_net_lib.Constants.DEF)
                 lastStepHeight = TSData.lastStepBoxValue;
             if (TSData.depthBoxValue != cs_net_lib.Constants.DEF)
-                lowestZ = TSData.depthBoxValue;
+                plateDepth = TSData.depthBoxValue;
             pMatItem = new MaterialItem();
             partMatItem = new MaterialItem();
             if (TSData.materialBoxString != cs_net_lib.Constants.DEF_STR)
@@ -1052,10 +1052,10 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                 ContourPoint cp4 = new ContourPoint(p4, new Chamfer(0d, 0d, Chamfer.ChamferTypeEnum.CHAMFER_NONE));
                 if (i == 0)
                 {
-                    // The underside of the first step starts lowestZ below its front corners;
+                    // The underside of the first step starts plateDepth below its front corners;
                     // later steps continue from the previous back corners.
-                    leftBase = new Point(p1.X, p1.Y, p1.Z - lowestZ);
-                    rightBase = new Point(p2.X, p2.Y, p2.Z - lowestZ);
+                    leftBase = new Point(p1.X, p1.Y, p1.Z - plateDepth);
+                    rightBase = new Point(p2.X, p2.Y, p2.Z - plateDepth);
                 }
                 GeometricPlane frontPlane = new GeometricPlane(p3, new Vector(p4 - p3), new Vector(0d, 0d, 1d));
                 GeometricPlane backPlane = new GeometricPlane(p2, new Vector(p1 - p2), new Vector(0d, 0d, 1d));
@@ -1616,24 +1616,24 @@ namespace CS_Spiral_concrete_stairs_Net_m006
             segPlane.Add(new Point[] { segStart, segEnd, movedStart, movedEnd, reference });
             segPlane.Begin(segCs);
             // The side is chosen once: the one whose offset line is farther from the reference
-            // point. Every later call moves the same way by lowestZ.
+            // point. Every later call moves the same way by plateDepth.
             if (!sideSet)
             {
                 sideSet = true;
-                if (Distance.PointToLineSegment(reference, new LineSegment(new Point(movedStart.X, movedStart.Y, movedStart.Z - lowestZ), new Point(movedEnd.X, movedEnd.Y, movedEnd.Z - lowestZ))) > Distance.PointToLineSegment(reference, new LineSegment(new Point(movedStart.X, movedStart.Y, movedStart.Z + lowestZ), new Point(movedEnd.X, movedEnd.Y, movedEnd.Z + lowestZ))))
+                if (Distance.PointToLineSegment(reference, new LineSegment(new Point(movedStart.X, movedStart.Y, movedStart.Z - plateDepth), new Point(movedEnd.X, movedEnd.Y, movedEnd.Z - plateDepth))) > Distance.PointToLineSegment(reference, new LineSegment(new Point(movedStart.X, movedStart.Y, movedStart.Z + plateDepth), new Point(movedEnd.X, movedEnd.Y, movedEnd.Z + plateDepth))))
                     side = OffsetSide.Down;
                 else
                     side = OffsetSide.Up;
             }
             if (side == OffsetSide.Down)
             {
-                movedStart.Z -= lowestZ;
-                movedEnd.Z -= lowestZ;
+                movedStart.Z -= plateDepth;
+                movedEnd.Z -= plateDepth;
             }
             else
             {
-                movedStart.Z += lowestZ;
-                movedEnd.Z += lowestZ;
+                movedStart.Z += plateDepth;
+                movedEnd.Z += plateDepth;
             }
             segPlane.End();
             result.Add(movedStart);
@@ -1867,7 +1867,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                 end = new Point(((stepLines[i + 1] as ArrayList)[side] as Point).X, ((stepLines[i + 1] as ArrayList)[side] as Point).Y, ((stepLines[i] as ArrayList)[side] as Point).Z);
                 if (i == 0)
                 {
-                    start = new Point(((stepLines[i] as ArrayList)[side] as Point).X, ((stepLines[i] as ArrayList)[side] as Point).Y, ((stepLines[i] as ArrayList)[side] as Point).Z - lowestZ);
+                    start = new Point(((stepLines[i] as ArrayList)[side] as Point).X, ((stepLines[i] as ArrayList)[side] as Point).Y, ((stepLines[i] as ArrayList)[side] as Point).Z - plateDepth);
                     refLine = new Line(new Point(start.X, start.Y), new Point(end.X, end.Y));
                 }
                 TraceEdge(stepLines, ref points, side, ref start, ref end, i, ref result, ref depth, lineCount, ref current, ref refLine, ref lastSegment);
