@@ -193,24 +193,24 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                 // before that is kept.
                 while (true)
                 {
-                    ArrayList temp = pick.PickLine();
+                    ArrayList pickedLine = pick.PickLine();
                     // A two-item result must hold two points to count as a step line; anything
                     // else is skipped.
-                    if (temp.Count == 2 && temp[0] is Point && temp[1] is Point)
+                    if (pickedLine.Count == 2 && pickedLine[0] is Point && pickedLine[1] is Point)
                     {
-                        ptsAL.Add(temp[0]);
-                        ptsAL.Add(temp[1]);
+                        ptsAL.Add(pickedLine[0]);
+                        ptsAL.Add(pickedLine[1]);
                     }
                     // A three-item result contributes only its second and third items, and only
                     // when both are points.
-                    if (temp.Count == 3)
+                    if (pickedLine.Count == 3)
                     {
-                        if (temp[1] is Point)
+                        if (pickedLine[1] is Point)
                         {
-                            if (temp[2] is Point)
+                            if (pickedLine[2] is Point)
                             {
-                                ptsAL.Add(temp[1]);
-                                ptsAL.Add(temp[2]);
+                                ptsAL.Add(pickedLine[1]);
+                                ptsAL.Add(pickedLine[2]);
                             }
                         }
                     }
@@ -306,10 +306,10 @@ namespace CS_Spiral_concrete_stairs_Net_m006
             // Points are read in pairs from index 2; an unpaired trailing point is ignored.
             for (int i = 2; i < otherPts.Count - 1; i += 2)
             {
-                ArrayList tempAL = new ArrayList();
-                tempAL.Add(otherPts[i] as Point);
-                tempAL.Add(otherPts[i + 1] as Point);
-                OtherPts.Add(tempAL);
+                ArrayList stepLine = new ArrayList();
+                stepLine.Add(otherPts[i] as Point);
+                stepLine.Add(otherPts[i + 1] as Point);
+                OtherPts.Add(stepLine);
             }
             // Style 0 takes the picked end point, 1 the absolute top level, 2 a rise above the
             // bottom, 3 a level derived from the fixed step level.
@@ -481,13 +481,13 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                 }
             }
             // Nothing is built when any step line produced no crossing points.
-            bool doubleNull = true;
+            bool allLinesCrossed = true;
             foreach (ArrayList item in allPointsAL)
             {
                 if (item.Count == 0)
-                    doubleNull = false;
+                    allLinesCrossed = false;
             }
-            if (doubleNull)
+            if (allLinesCrossed)
             {
                 // Get the stepping amount minus the top and last step
                 stepQty = allPointsAL.Count - 2;
@@ -500,22 +500,22 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                     // Each given first or last height takes one step out of the even split.
                     // Example: rise 3000 with first and last both 150 gives (3000-300)/(10-2)
                     // = 337.5.
-                    int tempStepQty = 0;
+                    int givenHeights = 0;
                     if (TSData.firstStepBoxValue != cs_net_lib.Constants.DEF)
-                        tempStepQty++;
+                        givenHeights++;
                     if (TSData.lastStepBoxValue != cs_net_lib.Constants.DEF)
-                        tempStepQty++;
-                    stepHeight = Math.Abs(ePlatZ - sPlatZ - firstStepOff - lastStepOff - firstStepHeight - lastStepHeight) / (stepQty - tempStepQty);
+                        givenHeights++;
+                    stepHeight = Math.Abs(ePlatZ - sPlatZ - firstStepOff - lastStepOff - firstStepHeight - lastStepHeight) / (stepQty - givenHeights);
                 }
                 // The levels are written into the crossing point lists in place, so
-                // allPointsAL and pointCollect1 hold the same lists.
-                ArrayList pointCollect1 = SetStepLevels(allPointsAL);
-                ptCollTmp = pointCollect1;
+                // allPointsAL and levelledLines hold the same lists.
+                ArrayList levelledLines = SetStepLevels(allPointsAL);
+                ptCollTmp = levelledLines;
                 // This walk removes edges from remainingEdges, which is why remainingEdges is rebuilt in
                 // full just below.
-                ArrayList localTempLT = GetBoundarySegments(pointCollect1);
-                if (FindSegment(new LineSegment(new Point(((pointCollect1[0] as ArrayList)[0] as Point).X, ((pointCollect1[0] as ArrayList)[0] as Point).Y), new Point(((pointCollect1[0] as ArrayList)[1] as Point).X, ((pointCollect1[0] as ArrayList)[1] as Point).Y)), remainingEdges) >= 0)
-                    remainingEdges.RemoveAt(FindSegment(new LineSegment(new Point(((pointCollect1[0] as ArrayList)[0] as Point).X, ((pointCollect1[0] as ArrayList)[0] as Point).Y), new Point(((pointCollect1[0] as ArrayList)[1] as Point).X, ((pointCollect1[0] as ArrayList)[1] as Point).Y)), remainingEdges));
+                ArrayList boundary = GetBoundarySegments(levelledLines);
+                if (FindSegment(new LineSegment(new Point(((levelledLines[0] as ArrayList)[0] as Point).X, ((levelledLines[0] as ArrayList)[0] as Point).Y), new Point(((levelledLines[0] as ArrayList)[1] as Point).X, ((levelledLines[0] as ArrayList)[1] as Point).Y)), remainingEdges) >= 0)
+                    remainingEdges.RemoveAt(FindSegment(new LineSegment(new Point(((levelledLines[0] as ArrayList)[0] as Point).X, ((levelledLines[0] as ArrayList)[0] as Point).Y), new Point(((levelledLines[0] as ArrayList)[1] as Point).X, ((levelledLines[0] as ArrayList)[1] as Point).Y)), remainingEdges));
                 remainingEdges = new ArrayList();
                 for (int i = 0; i < hutePointsRet.Count; i++)
                 {
@@ -525,11 +525,11 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                         remainingEdges.Add(new LineSegment(new Point((hutePointsRet[i] as Point).X, (hutePointsRet[i] as Point).Y), new Point((hutePointsRet[0] as Point).X, (hutePointsRet[0] as Point).Y)));
                 }
                 // The end of each line that lies on the walked boundary becomes item 0.
-                ArrayList huteLT = OrderStepLines(pointCollect1, localTempLT);
-                bool tempBool1 = false;
-                Point ptLT = (huteLT[0] as ArrayList)[0] as Point;
-                Point ptRT = (huteLT[1] as ArrayList)[0] as Point;
-                Point refPoint = (huteLT[0] as ArrayList)[1] as Point;
+                ArrayList stepLines = OrderStepLines(levelledLines, boundary);
+                bool swapEnds = false;
+                Point ptLT = (stepLines[0] as ArrayList)[0] as Point;
+                Point ptRT = (stepLines[1] as ArrayList)[0] as Point;
+                Point refPoint = (stepLines[0] as ArrayList)[1] as Point;
                 SetPlane comLeftHuteHLine = new SetPlane(TSModel);
                 Vector dirVector = new Vector(ptRT - ptLT);
                 // Local system along the first step line. The third axis is the in-plan
@@ -540,32 +540,32 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                 comLeftHuteHLine.Begin(csHuteline);
                 if (refPoint.Y < ptLT.Y)
                 {
-                    tempBool1 = true;
+                    swapEnds = true;
                 }
                 comLeftHuteHLine.End();
                 // When the other end lies on the negative side, both ends of every line are
                 // swapped so that all lines run the same way.
-                if (tempBool1)
+                if (swapEnds)
                 {
-                    for (int i = 0; i < huteLT.Count; i++)
+                    for (int i = 0; i < stepLines.Count; i++)
                     {
-                        Point tempPoint1 = (huteLT[i] as ArrayList)[0] as Point;
-                        Point tempPoint2 = (huteLT[i] as ArrayList)[1] as Point;
-                        (huteLT[i] as ArrayList)[0] = tempPoint2;
-                        (huteLT[i] as ArrayList)[1] = tempPoint1;
+                        Point tempPoint1 = (stepLines[i] as ArrayList)[0] as Point;
+                        Point tempPoint2 = (stepLines[i] as ArrayList)[1] as Point;
+                        (stepLines[i] as ArrayList)[0] = tempPoint2;
+                        (stepLines[i] as ArrayList)[1] = tempPoint1;
                     }
                 }
                 // Edges of the left side
-                HuteLT = BuildEdgeSegments(huteLT, 0, ref remainingCorners);
+                HuteLT = BuildEdgeSegments(stepLines, 0, ref remainingCorners);
                 // Must run before ExtendSingleSegments, which only touches lists that still
                 // hold a single segment.
                 horHuteLT = SplitAtCorners(ref HuteLT, hutePointsRet);
                 ExtendSingleSegments(ref HuteLT);
                 // Edges of the right side
-                HuteRT = BuildEdgeSegments(huteLT, 1, ref remainingCorners);
+                HuteRT = BuildEdgeSegments(stepLines, 1, ref remainingCorners);
                 horHuteRT = SplitAtCorners(ref HuteRT, hutePointsRet);
                 ExtendSingleSegments(ref HuteRT);
-                CreateSteps(huteLT, MPlate);
+                CreateSteps(stepLines, MPlate);
             }
             OperationCommand.End();
         }
