@@ -1658,8 +1658,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
                         double scale = 1d;
                         // Both directions are unit vectors. Without a point or a segment the list
                         // is empty, and First throws InvalidOperationException.
-                        Vector direction = new Vector(point - end).GetNormal() * scale;
-                        directions.Add(direction);
+                        directions.Add(new Vector(point - end).GetNormal() * scale);
                     }
                 }
             }
@@ -2064,8 +2063,7 @@ namespace CS_Spiral_concrete_stairs_Net_m006
             ArrayList offsetEnds = OffsetSegment(start, end, (stepLines[index] as ArrayList)[side] as Point, ref offsetSideSet, ref offsetSide);
             start = offsetEnds[0] as Point;
             end = offsetEnds[1] as Point;
-            LineSegment edgeSegment = new LineSegment(start, end);
-            current.Add(edgeSegment);
+            current.Add(new LineSegment(start, end));
             gotHute = false;
             end = new Point(((stepLines[index + 1] as ArrayList)[side] as Point).X, ((stepLines[index + 1] as ArrayList)[side] as Point).Y, ((stepLines[index] as ArrayList)[side] as Point).Z);
             start = new Point(corner.X, corner.Y, corner.Z);
