@@ -1320,60 +1320,60 @@ internal class StairPlateBuilder
         }
     }
 
-    internal void SplitOutlinesByDirection(List<List<Point>> edges, ref List<List<Point>> x3, ref List<List<Point>> x4, bool isTop)
+    internal void SplitOutlinesByDirection(List<List<Point>> edges, ref List<List<Point>> firstSideEdges, ref List<List<Point>> secondSideEdges, bool isTop)
     {
-        List<Point> list = CollectFirstPoints(edges);
-        List<Point> list2 = CollectSecondPoints(edges);
+        List<Point> firstPoints = CollectFirstPoints(edges);
+        List<Point> secondPoints = CollectSecondPoints(edges);
 
         for (int i = 0; i < edges.Count - 1; i++)
         {
             bool vectorFound = false;
             bool isRootPointFound = false;
 
-            x3.Add(new List<Point>());
-            x4.Add(new List<Point>());
+            firstSideEdges.Add(new List<Point>());
+            secondSideEdges.Add(new List<Point>());
 
             for (int j = 0; j < edges[i].Count; j++)
             {
-                if (Geo.CompareTwoPoints2D(list2[i], edges[i][j]))
+                if (Geo.CompareTwoPoints2D(secondPoints[i], edges[i][j]))
                 {
                     vectorFound = true;
                 }
 
                 if (vectorFound)
                 {
-                    x4[x4.Count - 1].Add(edges[i][j]);
+                    secondSideEdges[secondSideEdges.Count - 1].Add(edges[i][j]);
                 }
 
-                if (Geo.CompareTwoPoints2D(list2[i + 1], edges[i][j]))
+                if (Geo.CompareTwoPoints2D(secondPoints[i + 1], edges[i][j]))
                 {
                     vectorFound = false;
                 }
 
-                if (Geo.CompareTwoPoints2D(list[i + 1], edges[i][j]))
+                if (Geo.CompareTwoPoints2D(firstPoints[i + 1], edges[i][j]))
                 {
                     isRootPointFound = true;
                 }
                 
                 if (isRootPointFound)
                 {
-                    x3[x3.Count - 1].Add(edges[i][j]);
+                    firstSideEdges[firstSideEdges.Count - 1].Add(edges[i][j]);
 
                     if (j == edges[i].Count - 1)
                     {
-                        x3[x3.Count - 1].Add(edges[i][0]);
+                        firstSideEdges[firstSideEdges.Count - 1].Add(edges[i][0]);
                     }
                 }
 
-                if (Geo.CompareTwoPoints2D(list[i], edges[i][j]))
+                if (Geo.CompareTwoPoints2D(firstPoints[i], edges[i][j]))
                 {
                     isRootPointFound = false;
                 }
             }
         }
 
-        int iTop = edges[edges.Count - 1].FindIndex(point3 => Geo.CompareTwoPoints2D(point3, referencePoints[0]));
-        int iBottom = edges[edges.Count - 1].FindIndex(point3 => Geo.CompareTwoPoints2D(point3, referencePoints[1]));
+        int iTop = edges[edges.Count - 1].FindIndex(point => Geo.CompareTwoPoints2D(point, referencePoints[0]));
+        int iBottom = edges[edges.Count - 1].FindIndex(point => Geo.CompareTwoPoints2D(point, referencePoints[1]));
 
         var listTop = new List<Point>();
         var listBottom = new List<Point>();
@@ -1406,34 +1406,34 @@ internal class StairPlateBuilder
             
         listTop.Add(edges[edges.Count - 1][0]);
 
-        x4.Add(new List<Point>());
-        x3.Add(new List<Point>());
-        x4[x4.Count - 1].AddRange(listBottom);
-        x3[x3.Count - 1].AddRange(listTop);
+        secondSideEdges.Add(new List<Point>());
+        firstSideEdges.Add(new List<Point>());
+        secondSideEdges[secondSideEdges.Count - 1].AddRange(listBottom);
+        firstSideEdges[firstSideEdges.Count - 1].AddRange(listTop);
     }
     
     internal List<Point> CollectFirstPoints(List<List<Point>> edges)
     {
-        var list = new List<Point>();
+        var firstPoints = new List<Point>();
         
         for (var i = 0; i < edges.Count; i++)
         {
-            list.Add(edges[i][0]);
+            firstPoints.Add(edges[i][0]);
         }
 
-        return list;
+        return firstPoints;
     }
 
     internal List<Point> CollectSecondPoints(List<List<Point>> edges)
     {
-        var list = new List<Point>();
+        var secondPoints = new List<Point>();
         
         for (var i = 0; i < edges.Count; i++)
         {
-            list.Add(edges[i][1]);
+            secondPoints.Add(edges[i][1]);
         }
 
-        return list;
+        return secondPoints;
     }
 
     internal List<Point> CreateSupportPoints(List<Point> bottomPoints, List<Point> topPoints)
