@@ -870,63 +870,63 @@ internal class StairPlateBuilder
     internal List<Point> CreateInnerOffsetPoints(List<Point> points, Position.DepthEnum position, List<Point> outline, List<Point> pathPoints)
     {
         var point = points[0];
-        var point2 = points[1];
-        var point3 = points[2];
-        var num = Geo.GetDistanceBeetveenTwoPoints2D(point, point2);
-        var num2 = Math.Cos(Geo.GetAngle2D(point2, point, point3)) * num;
-        var point4 = new Point(Geo.MovePointOnLine(point2, point3, num2));
+        var lineStart = points[1];
+        var lineEnd = points[2];
+        var distance = Geo.GetDistanceBeetveenTwoPoints2D(point, lineStart);
+        var projectedLength = Math.Cos(Geo.GetAngle2D(lineStart, point, lineEnd)) * distance;
+        var projectedPoint = new Point(Geo.MovePointOnLine(lineStart, lineEnd, projectedLength));
         
         if (position == Position.DepthEnum.BEHIND)
         {
-            point4 = Geo.MovePointOnLine(point4, point, 50.0);
+            projectedPoint = Geo.MovePointOnLine(projectedPoint, point, 50.0);
         }
 
-        var lineSegment = new LineSegment(new Point(point4), new Point(point));
+        var lineSegment = new LineSegment(new Point(projectedPoint), new Point(point));
         var offPathPoint = pathPoints.Find(x => !Geo.CompareTwoPoints2D(x, pathPoints[0]) && !Geo.CompareTwoPoints3D(x, pathPoints[0]));
-        var lineSegment2 = new LineSegment(new Point(pathPoints[0]), new Point(offPathPoint));
+        var pathSegment = new LineSegment(new Point(pathPoints[0]), new Point(offPathPoint));
         
-        var list = new List<Point>();
+        var intersects = new List<Point>();
 
-        lineSegment2.Point2.Z = 0.0;
-        lineSegment2.Point1.Z = 0.0;
+        pathSegment.Point2.Z = 0.0;
+        pathSegment.Point1.Z = 0.0;
         lineSegment.Point1.Z = 0.0;
         lineSegment.Point2.Z = 0.0;
         
-        lineSegment2.Point1 = Geo.MovePointOnLine(lineSegment2.Point1, lineSegment2.Point2, -1000.0);
-        lineSegment2.Point2 = Geo.MovePointOnLine(lineSegment2.Point2, lineSegment2.Point1, -1500.0);
+        pathSegment.Point1 = Geo.MovePointOnLine(pathSegment.Point1, pathSegment.Point2, -1000.0);
+        pathSegment.Point2 = Geo.MovePointOnLine(pathSegment.Point2, pathSegment.Point1, -1500.0);
         
-        Intersect.IntersectLineSegmentToLineSegment2D(lineSegment, lineSegment2, ref list, false);
+        Intersect.IntersectLineSegmentToLineSegment2D(lineSegment, pathSegment, ref intersects, false);
         
-        return list;
+        return intersects;
     }
 
     internal List<Point> CreateOuterOffsetPoints(List<Point> points, Position.DepthEnum position, List<Point> outline, List<Point> pathPoints)
     {
         var point = points[3];
-        var point2 = points[4];
-        var point3 = points[5];
-        var num = Geo.GetDistanceBeetveenTwoPoints2D(point, point2);
-        var num2 = Math.Cos(Geo.GetAngle2D(point2, point, point3)) * num;
-        var point4 = new Point(Geo.MovePointOnLine(point2, point3, num2));
+        var lineStart = points[4];
+        var lineEnd = points[5];
+        var distance = Geo.GetDistanceBeetveenTwoPoints2D(point, lineStart);
+        var projectedLength = Math.Cos(Geo.GetAngle2D(lineStart, point, lineEnd)) * distance;
+        var projectedPoint = new Point(Geo.MovePointOnLine(lineStart, lineEnd, projectedLength));
         
         if (position == Position.DepthEnum.BEHIND)
         {
-            point4 = Geo.MovePointOnLine(point4, point, 50.0);
+            projectedPoint = Geo.MovePointOnLine(projectedPoint, point, 50.0);
         }
 
         var index = outline.FindIndex(x => Geo.CompareTwoPoints3D(x, pathPoints[0]));
         
-        var lineSegment = new LineSegment(point4, point);
-        var lineSegment2 = new LineSegment(outline[index], outline[index - 1]);
+        var lineSegment = new LineSegment(projectedPoint, point);
+        var outlineSegment = new LineSegment(outline[index], outline[index - 1]);
         
-        var list = new List<Point>();
+        var intersects = new List<Point>();
         
-        lineSegment2.Point1 = Geo.MovePointOnLine(lineSegment2.Point1, lineSegment2.Point2, -1000.0);
-        lineSegment2.Point2 = Geo.MovePointOnLine(lineSegment2.Point2, lineSegment2.Point1, -1000.0);
+        outlineSegment.Point1 = Geo.MovePointOnLine(outlineSegment.Point1, outlineSegment.Point2, -1000.0);
+        outlineSegment.Point2 = Geo.MovePointOnLine(outlineSegment.Point2, outlineSegment.Point1, -1000.0);
         
-        Intersect.IntersectLineSegmentToLineSegment2D(lineSegment, lineSegment2, ref list, false);
+        Intersect.IntersectLineSegmentToLineSegment2D(lineSegment, outlineSegment, ref intersects, false);
         
-        return list;
+        return intersects;
     }
 
     internal bool FindSolidZRange(Point point, ref Point firstEdgePoint, ref Point secondEdgePoint)
