@@ -825,16 +825,16 @@ internal class StairPlateBuilder
         return true;
     }
 
-    internal bool SnapEndpointToSolids(List<Point> polygons, int index, int index2, Point point)
+    internal bool SnapEndpointToSolids(List<Point> outline, int index, int index2, Point point)
     {
-        var point2 = new Point();
-        var point3 = new Point();
+        var firstEdgePoint = new Point();
+        var secondEdgePoint = new Point();
 
-        FindSolidZRange(point, ref point2, ref point3);
+        FindSolidZRange(point, ref firstEdgePoint, ref secondEdgePoint);
 
         var lineSolidIntersect = new Intersect.LineSolidIntersect(model);
-        var topPoint = new Point(point2);
-        var bottomPoint = new Point(point2);
+        var topPoint = new Point(firstEdgePoint);
+        var bottomPoint = new Point(firstEdgePoint);
 
         topPoint.Z = 10000.0;
         bottomPoint.Z = -10000.0;
@@ -849,8 +849,8 @@ internal class StairPlateBuilder
 
             if (intersects.Count > 0)
             {
-                point2 = intersects[0];
-                point3 = intersects[1];
+                firstEdgePoint = intersects[0];
+                secondEdgePoint = intersects[1];
                 searching = false;
             }
             else if (plateIndex == plates.Count - 1)
@@ -861,8 +861,8 @@ internal class StairPlateBuilder
             plateIndex++;
         }
         
-        polygons[index] = point2;
-        polygons[index + 1] = point3;
+        outline[index] = firstEdgePoint;
+        outline[index + 1] = secondEdgePoint;
         
         return true;
     }
