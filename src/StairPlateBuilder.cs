@@ -449,28 +449,28 @@ internal class StairPlateBuilder
         var x = firstPoint.X - secondPoint.X;
         var y = firstPoint.Y - secondPoint.Y;
         
-        var num = Math.Atan(y / x);
+        var angle = Math.Atan(y / x);
         
         if (x < 0.0 && y > 0.0)
         {
-            num += Math.PI;
+            angle += Math.PI;
         }
 
         if (x > 0.0)
         {
-            num += Math.PI;
+            angle += Math.PI;
             
-            return Math.Abs(num % (Math.PI * 2));
+            return Math.Abs(angle % (Math.PI * 2));
         }
 
         if (!(y > 0.0))
         {
-            return Math.Abs(num % (Math.PI * 2));
+            return Math.Abs(angle % (Math.PI * 2));
         }
 
-        num += Math.PI;
+        angle += Math.PI;
             
-        return Math.Abs(num % (Math.PI * 2));
+        return Math.Abs(angle % (Math.PI * 2));
     }
 
     internal ContourPlate CreateContourPlate(List<Point> points, Position.DepthEnum position)
@@ -1103,18 +1103,18 @@ internal class StairPlateBuilder
         backSegments.Add(new Polygon());
         backSegments[backSegments.Count - 1].Points.Add(secondPolygon.Points[0]);
         
-        var num = 0;
+        var searchStart = 0;
         
         for (var i = 1; i < secondPolygon.Points.Count; i++)
         {
-            for (var j = num; j < segments.Count; j++)
+            for (var j = searchStart; j < segments.Count; j++)
             {
                 if (Geo.CompareTwoPoints2D(segments[j].Points[segments[j].Points.Count - 1] as Point, secondPolygon.Points[i] as Point))
                 {
                     backSegments[backSegments.Count - 1].Points.Add(secondPolygon.Points[i]);
                     backSegments.Add(new Polygon());
                     
-                    num = j + 1;
+                    searchStart = j + 1;
                     
                     break;
                 }
@@ -1164,8 +1164,8 @@ internal class StairPlateBuilder
         var result = new Polygon();
         result.Points.AddRange(polygon.Points);
 
-        var nums = new List<int>();
-        var nums2 = new List<int>();
+        var exactIndices = new List<int>();
+        var planOnlyIndices = new List<int>();
 
         for (var i = 1; i < result.Points.Count - 1; i++)
         {
@@ -1173,20 +1173,20 @@ internal class StairPlateBuilder
             {
                 if (Geo.CompareTwoPoints3D(result.Points[i] as Point, edges[j]))
                 {
-                    nums.Add(i);
+                    exactIndices.Add(i);
                 }
                 else if (Geo.CompareTwoPoints2D(result.Points[i] as Point, edges[j]))
                 {
-                    nums2.Add(i);
+                    planOnlyIndices.Add(i);
                 }
             }
         }
 
-        for (var i = 0; i < nums.Count; i++)
+        for (var i = 0; i < exactIndices.Count; i++)
         {
-            var distance = nums[i] == 0 ? 0.0 : data.CastPLT;
-            result.Points[nums[i]] = Geo.MovePointOnLine(result.Points[nums[i]] as Point, result.Points[nums[i] - 1] as Point, distance);
-            result.Points[nums2[i]] = Geo.MovePointOnLine(result.Points[nums2[i]] as Point, result.Points[nums2[i] + 1] as Point, distance);
+            var distance = exactIndices[i] == 0 ? 0.0 : data.CastPLT;
+            result.Points[exactIndices[i]] = Geo.MovePointOnLine(result.Points[exactIndices[i]] as Point, result.Points[exactIndices[i] - 1] as Point, distance);
+            result.Points[planOnlyIndices[i]] = Geo.MovePointOnLine(result.Points[planOnlyIndices[i]] as Point, result.Points[planOnlyIndices[i] + 1] as Point, distance);
         }
 
         return result;
@@ -1197,8 +1197,8 @@ internal class StairPlateBuilder
         var result = new Polygon();
         result.Points.AddRange(polygon.Points);
 
-        var nums = new List<int>();
-        var nums2 = new List<int>();
+        var exactIndices = new List<int>();
+        var planOnlyIndices = new List<int>();
         
         for (var i = 1; i < result.Points.Count - 1; i++)
         {
@@ -1206,20 +1206,20 @@ internal class StairPlateBuilder
             {
                 if (Geo.CompareTwoPoints3D(result.Points[i] as Point, edges[j]))
                 {
-                    nums.Add(i);
+                    exactIndices.Add(i);
                 }
                 else if (Geo.CompareTwoPoints2D(result.Points[i] as Point, edges[j]))
                 {
-                    nums2.Add(i);
+                    planOnlyIndices.Add(i);
                 }
             }
         }
 
-        for (var i = 0; i < nums.Count; i++)
+        for (var i = 0; i < exactIndices.Count; i++)
         {
-            var distance = nums[i] == 0 ? -data.CastPLT : data.CastPLT;
-            result.Points[nums[i]] = Geo.MovePointOnLine(result.Points[nums[i]] as Point, result.Points[nums[i] - 1] as Point, distance);
-            result.Points[nums2[i]] = Geo.MovePointOnLine(result.Points[nums2[i]] as Point, result.Points[nums2[i] + 1] as Point, distance);
+            var distance = exactIndices[i] == 0 ? -data.CastPLT : data.CastPLT;
+            result.Points[exactIndices[i]] = Geo.MovePointOnLine(result.Points[exactIndices[i]] as Point, result.Points[exactIndices[i] - 1] as Point, distance);
+            result.Points[planOnlyIndices[i]] = Geo.MovePointOnLine(result.Points[planOnlyIndices[i]] as Point, result.Points[planOnlyIndices[i] + 1] as Point, distance);
         }
 
         return result;
@@ -1247,20 +1247,20 @@ internal class StairPlateBuilder
             var afterNext = new Point(result.Points[nextIndex + 1] as Point);
 
             var line = new LineSegment(current, Geo.MovePointOnLine(current, previous, 10000.0));
-            var line2 = new LineSegment(next, Geo.MovePointOnLine(next, afterNext, 10000.0));
+            var nextLine = new LineSegment(next, Geo.MovePointOnLine(next, afterNext, 10000.0));
 
             var intersects = new List<Point>();
-            Intersect.IntersectLineSegmentToLineSegment3D(line, line2, ref intersects);
+            Intersect.IntersectLineSegmentToLineSegment3D(line, nextLine, ref intersects);
 
             if (intersects.Count > 0)
             {
                 var length = Geo.GetDistanceBeetveenTwoPoints3D(line.Point1, intersects[0]);
-                var ratio = Geo.GetDistanceBeetveenTwoPoints3D(line2.Point1, intersects[0]) / length;
+                var ratio = Geo.GetDistanceBeetveenTwoPoints3D(nextLine.Point1, intersects[0]) / length;
 
                 var distance = data.CastPLT * ratio;
 
                 result.Points[index] = Geo.MovePointOnLine(current, previous, data.CastPLT);
-                result.Points[nextIndex] = Geo.MovePointOnLine(line2.Point1, intersects[0], distance);
+                result.Points[nextIndex] = Geo.MovePointOnLine(nextLine.Point1, intersects[0], distance);
                 
                 continue;
             }
@@ -1296,27 +1296,27 @@ internal class StairPlateBuilder
     {
         for (var i = 0; i < plates.Count; i++)
         {
-            var list = new List<Point>();
-            var list2 = new List<Point>();
+            var outline = new List<Point>();
+            var bottomOutline = new List<Point>();
 
             for (var j = 0; j < plates[i].Contour.ContourPoints.Count; j++)
             {
-                list.Add(plates[i].Contour.ContourPoints[j] as Point);
+                outline.Add(plates[i].Contour.ContourPoints[j] as Point);
 
                 var lineSolidIntersect = new Intersect.LineSolidIntersect(model);
-                var lowPoint = new Point(list[j].X, list[j].Y, -10000.0);
-                var highPoint = new Point(list[j].X, list[j].Y, 10000.0);
+                var lowPoint = new Point(outline[j].X, outline[j].Y, -10000.0);
+                var highPoint = new Point(outline[j].X, outline[j].Y, 10000.0);
 
                 var intersects = lineSolidIntersect.LineIntersect(plates[i], lowPoint, highPoint, Solid.SolidCreationTypeEnum.PLANECUTTED);
 
                 if (intersects.Count > 0)
                 {
-                    list2.Add(intersects[0]);
+                    bottomOutline.Add(intersects[0]);
                 }
             }
 
-            outlines.Add(list);
-            bottomOutlines.Add(list2);
+            outlines.Add(outline);
+            bottomOutlines.Add(bottomOutline);
         }
     }
 
