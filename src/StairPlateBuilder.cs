@@ -94,11 +94,11 @@ internal class StairPlateBuilder
             InsertLevelPoint(ref resultBottomPoints, topPoint);
         }
             
-        var bottomLine = resultBottomEdge[resultBottomEdge.Count - 1][resultBottomEdge[resultBottomEdge.Count - 1].Count - 1];
-        var topLine = resultTopEdge[resultTopEdge.Count - 1][resultTopEdge[resultTopEdge.Count - 1].Count - 1];
+        var lastBottomEdgePoint = resultBottomEdge[resultBottomEdge.Count - 1][resultBottomEdge[resultBottomEdge.Count - 1].Count - 1];
+        var lastTopEdgePoint = resultTopEdge[resultTopEdge.Count - 1][resultTopEdge[resultTopEdge.Count - 1].Count - 1];
         
-        var bottomContours = BuildOffsetOutlines(resultBottomEdge, resultTopPoints, Position.DepthEnum.FRONT, bottomLine, topLine, resultBottomEdge[0][0], resultTopEdge[0][0]);
-        var topContours = BuildOffsetOutlines(resultTopEdge, resultBottomPoints, Position.DepthEnum.BEHIND, bottomLine, topLine, resultBottomEdge[0][0], resultTopEdge[0][0]);
+        var bottomContours = BuildOffsetOutlines(resultBottomEdge, resultTopPoints, Position.DepthEnum.FRONT, lastBottomEdgePoint, lastTopEdgePoint, resultBottomEdge[0][0], resultTopEdge[0][0]);
+        var topContours = BuildOffsetOutlines(resultTopEdge, resultBottomPoints, Position.DepthEnum.BEHIND, lastBottomEdgePoint, lastTopEdgePoint, resultBottomEdge[0][0], resultTopEdge[0][0]);
             
             
         var bottomContourPlates = new List<ContourPlate>();
@@ -497,7 +497,7 @@ internal class StairPlateBuilder
         return plate;
     }
 
-    internal List<List<Point>> BuildOffsetOutlines(List<List<Point>> bottomEdge, List<List<Point>> topEdge, Position.DepthEnum insertDirection, Point bottomLine, Point topLine, Point firstBottomEdgePoint, Point firstTopEdgePoint)
+    internal List<List<Point>> BuildOffsetOutlines(List<List<Point>> bottomEdge, List<List<Point>> topEdge, Position.DepthEnum insertDirection, Point lastBottomEdgePoint, Point lastTopEdgePoint, Point firstBottomEdgePoint, Point firstTopEdgePoint)
     {
         var resultOutlines = new List<List<Point>>();
         var firstPolygon = new Polygon();
@@ -553,17 +553,17 @@ internal class StairPlateBuilder
             startPoints.Add(new Point(resultOutlines[i][0]));
         }
 
-        var lineLength = Geo.GetDistanceBeetveenTwoPoints2D(bottomLine, topLine);
+        var lineLength = Geo.GetDistanceBeetveenTwoPoints2D(lastBottomEdgePoint, lastTopEdgePoint);
         var edgeLength = Geo.GetDistanceBeetveenTwoPoints2D(firstTopEdgePoint, firstBottomEdgePoint);
 
         if (insertDirection == Position.DepthEnum.FRONT)
         {
-            startPoints.Add(Geo.MovePointOnLine(topLine, bottomLine, lineLength + data.CastPLT / 2));
+            startPoints.Add(Geo.MovePointOnLine(lastTopEdgePoint, lastBottomEdgePoint, lineLength + data.CastPLT / 2));
             startPoints[0] = Geo.MovePointOnLine(firstTopEdgePoint, firstBottomEdgePoint, edgeLength + data.CastPLT / 2);
         }
         else
         {
-            startPoints.Add(Geo.MovePointOnLine(bottomLine, topLine, lineLength + data.CastPLT / 2));
+            startPoints.Add(Geo.MovePointOnLine(lastBottomEdgePoint, lastTopEdgePoint, lineLength + data.CastPLT / 2));
             startPoints[0] = Geo.MovePointOnLine(firstBottomEdgePoint, firstTopEdgePoint, edgeLength + data.CastPLT / 2);
         }
 
