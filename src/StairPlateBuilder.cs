@@ -393,48 +393,48 @@ internal class StairPlateBuilder
         return beam;
     }
 
-    internal void InsertPlates(ContourPlate mainPlate, ContourPlate firstPlate, List<ContourPlate> mainPlates, List<ContourPlate> firstPlates)
+    internal void InsertPlates(ContourPlate bottomPlate, ContourPlate topPlate, List<ContourPlate> bottomContourPlates, List<ContourPlate> topContourPlates)
     {
         var setPlane = new SetPlane(model);
-        setPlane.Add(mainPlate.Contour.ContourPoints);
+        setPlane.Add(bottomPlate.Contour.ContourPoints);
         var coordinateSystem = new CoordinateSystem(plates[0].GetCoordinateSystem().Origin, plates[0].GetCoordinateSystem().AxisX.Cross(plates[0].GetCoordinateSystem().AxisY).GetNormal(), plates[0].GetCoordinateSystem().AxisY);
         
         setPlane.Begin(coordinateSystem);
-        mainPlate.Insert();
+        bottomPlate.Insert();
         setPlane.End();
 
         var secondSetPlane = new SetPlane(model);
-        secondSetPlane.Add(firstPlate.Contour.ContourPoints);
+        secondSetPlane.Add(topPlate.Contour.ContourPoints);
             
         var lastPlate = plates[plates.Count - 1];
         
         secondSetPlane.Begin(lastPlate.GetCoordinateSystem());
-        firstPlate.Insert();
+        topPlate.Insert();
         secondSetPlane.End();
 
-        for (var i = 0; i < mainPlates.Count; i++)
+        for (var i = 0; i < bottomContourPlates.Count; i++)
         {
             var plateSetPlane = new SetPlane(model);
-            plateSetPlane.Add(mainPlates[i].Contour.ContourPoints);
-            var lastCPlane = frontCoordinateSystems[i];
-            var plateCoordinateSystem = new CoordinateSystem(lastCPlane.Origin, lastCPlane.AxisX.Cross(lastCPlane.AxisY).GetNormal(), lastCPlane.AxisY);
+            plateSetPlane.Add(bottomContourPlates[i].Contour.ContourPoints);
+            var stepSystem = frontCoordinateSystems[i];
+            var plateCoordinateSystem = new CoordinateSystem(stepSystem.Origin, stepSystem.AxisX.Cross(stepSystem.AxisY).GetNormal(), stepSystem.AxisY);
                 
             plateSetPlane.Begin(plateCoordinateSystem);
             
-            mainPlates[i].Insert();
+            bottomContourPlates[i].Insert();
             plateSetPlane.End();
         }
 
-        for (var i = 0; i < firstPlates.Count; i++)
+        for (var i = 0; i < topContourPlates.Count; i++)
         {
             var plateSetPlane = new SetPlane(model);
-            plateSetPlane.Add(firstPlates[i].Contour.ContourPoints);
+            plateSetPlane.Add(topContourPlates[i].Contour.ContourPoints);
 
-            var lastCPlane = behindCoordinateSystems[i];
-            var plateCoordinateSystem = new CoordinateSystem(lastCPlane.Origin, lastCPlane.AxisX.Cross(lastCPlane.AxisY).GetNormal(), lastCPlane.AxisY);
+            var stepSystem = behindCoordinateSystems[i];
+            var plateCoordinateSystem = new CoordinateSystem(stepSystem.Origin, stepSystem.AxisX.Cross(stepSystem.AxisY).GetNormal(), stepSystem.AxisY);
                 
             plateSetPlane.Begin(plateCoordinateSystem);
-            firstPlates[i].Insert();
+            topContourPlates[i].Insert();
             plateSetPlane.End();
         }
     }
