@@ -28,14 +28,14 @@ internal class StairPlateBuilder
     private List<Point> behindCornerPoints;
     private List<StairStep> steps;
 
-    public StairPlateBuilder(Model model, PluginData data, List<ContourPlate> plates, ArrayList list, bool roundCorners, List<StairStep> steps)
+    public StairPlateBuilder(Model model, PluginData data, List<ContourPlate> plates, ArrayList referenceLine, bool roundCorners, List<StairStep> steps)
     {
         this.steps = steps;
         this.plates = plates;
         this.model = model;
         this.data = data;
         this.roundCorners = roundCorners;
-        referencePoints = cs_net_lib.Extensions.Extensions.ToPointList(list);
+        referencePoints = cs_net_lib.Extensions.Extensions.ToPointList(referenceLine);
         frontCoordinateSystems = new List<CoordinateSystem>();
         behindCoordinateSystems = new List<CoordinateSystem>();
         frontCornerPoints = new List<Point>();
@@ -1438,19 +1438,19 @@ internal class StairPlateBuilder
 
     internal List<Point> CreateSupportPoints(List<Point> bottomPoints, List<Point> topPoints)
     {
-        var list = new List<Point>();
+        var supportPoints = new List<Point>();
         
         var firstBottom = new Point(Geo.MovePointOnLine(bottomPoints[0], bottomPoints[1], -data.CastPLT));
         var secondBottom = new Point(Geo.MovePointOnLine(bottomPoints[1], bottomPoints[0], -data.CastPLT));
         var secondTop = new Point(Geo.MovePointOnLine(topPoints[1], topPoints[0], -data.CastPLT));
         var firstTop = new Point(Geo.MovePointOnLine(topPoints[0], topPoints[1], -data.CastPLT));
 
-        list.Add(firstBottom);
-        list.Add(secondBottom);
-        list.Add(secondTop);
-        list.Add(firstTop);
+        supportPoints.Add(firstBottom);
+        supportPoints.Add(secondBottom);
+        supportPoints.Add(secondTop);
+        supportPoints.Add(firstTop);
         
-        return list;
+        return supportPoints;
     }
 
     internal List<Point> CreateCornerPoints(Point firstPoint, Point secondPoint, Point thirdPoint, Point fourthPoint)
