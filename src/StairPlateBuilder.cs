@@ -51,10 +51,7 @@ internal class StairPlateBuilder
         {
             bottomEdge.Add(new List<Point>());
             topEdge.Add(new List<Point>());
-            var curEdge = bottomEdge[bottomEdge.Count - 1];
-            var points = steps[i].Outline;
-            
-            curEdge.AddRange(points);
+            bottomEdge[bottomEdge.Count - 1].AddRange(steps[i].Outline);
             topEdge[topEdge.Count - 1].AddRange(steps[i].ChamferPoints);
         }
         
@@ -217,9 +214,7 @@ internal class StairPlateBuilder
 
     internal BentPlate CreateBentPlate(List<ContourPlate> parts)
     {
-        int num = parts.Count;
-
-        if (num >= 2)
+        if (parts.Count >= 2)
         {
             var bentPlate = Operation.CreateBentPlateByParts(parts[0], parts[1]);
             
@@ -944,9 +939,7 @@ internal class StairPlateBuilder
         {
             intersects = lineSolidIntersect.LineIntersect(plates[i], lowPoint, highPoint, Solid.SolidCreationTypeEnum.PLANECUTTED);
 
-            var count = intersects.Count;
-            
-            if (count != 0)
+            if (intersects.Count != 0)
             {
                 firstEdgePoint.Z = intersects[1].Z;
                 secondEdgePoint.Z = intersects[0].Z;
