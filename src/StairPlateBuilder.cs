@@ -280,7 +280,7 @@ internal class StairPlateBuilder
             angle += 180.0;
         }
 
-        return angle * (isRadian ? Math.PI / 180 : 1.0);
+        return angle * (isRadian ? Constants.DEG_TO_RAD : 1.0);
     }
 
     private Point GetPointAlongVector(Point point, double distance, double length, double dx, double dy)
