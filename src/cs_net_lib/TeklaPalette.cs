@@ -557,8 +557,7 @@ namespace cs_net_lib
       }
       private void textBox_TextChanged(object sender, EventArgs e)
       {
-         TextBox textBox = sender as TextBox;
-         update_lblColorField(textBox);
+         update_lblColorField(sender as TextBox);
       }
       private void update_lblColorField(TextBox textBox)
       {
