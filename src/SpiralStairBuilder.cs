@@ -77,9 +77,7 @@ class SpiralStairBuilder
         T3D.Point idealpointzero = new T3D.Point();
         T3D.Point ideapointfirst = new T3D.Point();
         T3D.Point ideapointsec = new T3D.Point();
-        int n = listpoints.Count;
-        int intiniary = 2;
-        if (n > intiniary)
+        if (listpoints.Count > 2)
         {
             for (int j = 1; j < listpoints.Count - 1; j++)
             {
@@ -210,13 +208,9 @@ class SpiralStairBuilder
             newpoints.Add(new List<T3D.Point>());
         }
         pointscontourline = new List<T3D.Point>();
-        int intpointsnum = points.Count;
-        int intpointsnumsec = pointcontoursec.Count;
-        if (intpointsnum == intpointsnumsec)
+        if (points.Count == pointcontoursec.Count)
         {
-            int nihn = points.Count;
-            int intside = 1;
-            if (nihn > intside)
+            if (points.Count > 1)
             {
                 double dist = Geo.GetDistanceBeetveenTwoPoints3D(points[0],
                   pointcontoursec[0]);
@@ -245,14 +239,10 @@ class SpiralStairBuilder
     {
         Tekla.Structures.Model.Polygon base_plate = new Tekla.Structures.Model.Polygon();
         List<T3D.Point> pointscontourline = new List<T3D.Point>();
-        int intpointsnum = points.Count;
-        int intpointsnumsec = pointcontoursec.Count;
 
-        if (intpointsnum == intpointsnumsec)
+        if (points.Count == pointcontoursec.Count)
         {
-            int nihn = points.Count;
-            int intside = 1;
-            if (nihn > intside)
+            if (points.Count > 1)
             {
                 double dist = Geo.GetDistanceBeetveenTwoPoints3D(points[0],
                   pointcontoursec[0]);
