@@ -168,21 +168,21 @@ class SpiralStairBuilder
                 .ToList()
                 .ForEach(n => face.Disconnect(n));
         }
-        var sharedLines = GetSharedLines(nodes);
-        sharedLines.ToList().ForEach(l => UI.DrawLine(l.Point1, l.Point2, "a", "b"));
-        var tarray = new List<T3D.LineSegment>();
+        var outlineLines = GetOutlineLines(nodes);
+        outlineLines.ToList().ForEach(l => UI.DrawLine(l.Point1, l.Point2, "a", "b"));
+        var innerEdges = new List<T3D.LineSegment>();
         foreach (var a in nodes)
         {
-            tarray.AddRange(
+            innerEdges.AddRange(
                       a.GetAllSegments(false)
-                      .Where(seg => !sharedLines.Any(shalsec => Geo.CompareTwoLinesSegment3D(seg, shalsec)))
-                      .Where(seg => !tarray.Any(tarrseg => Geo.CompareTwoLinesSegment3D(seg, tarrseg)))
+                      .Where(seg => !outlineLines.Any(outlineLine => Geo.CompareTwoLinesSegment3D(seg, outlineLine)))
+                      .Where(seg => !innerEdges.Any(innerEdge => Geo.CompareTwoLinesSegment3D(seg, innerEdge)))
                       );
         }
 
-        for (int i = 0; i < tarray.Count; i++)
+        for (int i = 0; i < innerEdges.Count; i++)
         {
-            UI.DrawLine(tarray[i].Point1, tarray[i].Point2, i.ToString() + "base_dist",
+            UI.DrawLine(innerEdges[i].Point1, innerEdges[i].Point2, i.ToString() + "base_dist",
                   i.ToString() + "base_dist_text");
         }
     }
@@ -2212,7 +2212,7 @@ class SpiralStairBuilder
     /// Returns each face's segments except those shared with another face in the set, which gives
     /// the outline of the face group.
     /// </summary>
-    private static IEnumerable<T3D.LineSegment> GetSharedLines(IEnumerable<ConnectedFace> afaces)
+    private static IEnumerable<T3D.LineSegment> GetOutlineLines(IEnumerable<ConnectedFace> afaces)
     {
         var faceIds = new SortedSet<Guid>(afaces.Select(f => f.Guid));
         List<T3D.LineSegment> aresult = new List<T3D.LineSegment>();
