@@ -194,16 +194,16 @@ class SpiralStairBuilder
     /// otherwise an empty point list is returned.
     /// </summary>
     internal List<T3D.Point> GetScaledPointPath(List<T3D.Point> points,
-    List<T3D.Point> pointcontoursec, double esstbottomdist, List<T3D.Point> totext,
-    List<T3D.Point> totextec, List<T3D.LineSegment> tarray)
+    List<T3D.Point> pointcontoursec, double esstbottomdist, List<T3D.Point> outerstarts,
+    List<T3D.Point> innerstarts, List<T3D.LineSegment> tarray)
     {
-        Tekla.Structures.Model.Polygon base_plate = new Tekla.Structures.Model.Polygon();
+        Tekla.Structures.Model.Polygon apathpolygon = new Tekla.Structures.Model.Polygon();
 
         List<List<T3D.Point>> newpoints = new List<List<T3D.Point>>();
 
         List<T3D.Point> pointscontourline;
 
-        for (int i = 0; i < totext.Count; i++)
+        for (int i = 0; i < outerstarts.Count; i++)
         {
             newpoints.Add(new List<T3D.Point>());
         }
@@ -219,25 +219,25 @@ class SpiralStairBuilder
                 {
                     // With first-pair gap 1000, offset 200 and a pair 1500 apart, that point moves
                     // 300 toward the second list.
-                    double ddistpoints = (Geo.GetDistanceBeetveenTwoPoints3D(points[k], pointcontoursec[k])) / dist;
+                    double ascale = (Geo.GetDistanceBeetveenTwoPoints3D(points[k], pointcontoursec[k])) / dist;
 
-                    pointscontourline.Add(Geo.MovePointOnLine(points[k], pointcontoursec[k], esstbottomdist * ddistpoints));
+                    pointscontourline.Add(Geo.MovePointOnLine(points[k], pointcontoursec[k], esstbottomdist * ascale));
                 }
-                List<T3D.Point> alistpointview = new List<T3D.Point>();
+                List<T3D.Point> amarkers = new List<T3D.Point>();
 
-                ResamplePoints(ref pointscontourline, ref alistpointview, true);
+                ResamplePoints(ref pointscontourline, ref amarkers, true);
                 SnapPointsToPlateZ(ref pointscontourline);
-                base_plate = pointscontourline.ToPolygon();
+                apathpolygon = pointscontourline.ToPolygon();
             }
         }
-        return base_plate.Points.ToPointList();
+        return apathpolygon.Points.ToPointList();
     }
 
     internal List<T3D.Point> GetScaledPointPathAlternate(List<T3D.Point> points,
-    List<T3D.Point> pointcontoursec, double esstbottomdist, List<T3D.Point> totext,
-    List<T3D.Point> totextec, List<T3D.LineSegment> tarray)
+    List<T3D.Point> pointcontoursec, double esstbottomdist, List<T3D.Point> outerstarts,
+    List<T3D.Point> innerstarts, List<T3D.LineSegment> tarray)
     {
-        Tekla.Structures.Model.Polygon base_plate = new Tekla.Structures.Model.Polygon();
+        Tekla.Structures.Model.Polygon apathpolygon = new Tekla.Structures.Model.Polygon();
         List<T3D.Point> pointscontourline = new List<T3D.Point>();
 
         if (points.Count == pointcontoursec.Count)
@@ -249,18 +249,18 @@ class SpiralStairBuilder
 
                 for (int k = 0; k < points.Count; k++)
                 {
-                    double ddistpoints = (Geo.GetDistanceBeetveenTwoPoints3D(points[k],
+                    double ascale = (Geo.GetDistanceBeetveenTwoPoints3D(points[k],
                     pointcontoursec[k])) / dist;
-                    pointscontourline.Add(Geo.MovePointOnLine(points[k], pointcontoursec[k], esstbottomdist * ddistpoints));
+                    pointscontourline.Add(Geo.MovePointOnLine(points[k], pointcontoursec[k], esstbottomdist * ascale));
                 }
-                List<T3D.Point> alistpointview = new List<T3D.Point>();
+                List<T3D.Point> amarkers = new List<T3D.Point>();
 
-                ResamplePoints(ref pointscontourline, ref alistpointview, true);
+                ResamplePoints(ref pointscontourline, ref amarkers, true);
                 SnapPointsToPlateZ(ref pointscontourline);
-                base_plate = pointscontourline.ToPolygon();
+                apathpolygon = pointscontourline.ToPolygon();
             }
         }
-        return base_plate.Points.ToPointList();
+        return apathpolygon.Points.ToPointList();
     }
 
     /// <summary>
