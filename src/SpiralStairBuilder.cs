@@ -27,7 +27,7 @@ class SpiralStairBuilder
     private double dvec;
     private double upperangle;
     private Tekla.Structures.Model.Model model;
-    private double awidth = 0;
+    private double alengthscale = 0;
     private int nreb = 0;
     private ArrayList base_plate;
     private List<List<T3D.Point>> plypontsbase = new List<List<T3D.Point>>();
@@ -324,30 +324,30 @@ class SpiralStairBuilder
     /// The merged list is then scaled back to the second list's length. This gives matching
     /// breakpoints on two polylines of different length.
     /// </summary>
-    internal void MergeNormalizedDistances(List<double> axarrgiparr, List<double> aarray, ref List<double> aarrayResCalc,
-    ref List<double> alistarrtoarr)
+    internal void MergeNormalizedDistances(List<double> afirstdistances, List<double> aseconddistances, ref List<double> amerged,
+    ref List<double> amergedsecond)
     {
-        double astepback = axarrgiparr[axarrgiparr.Count - 1];
-        double addstepforback = aarray[aarray.Count - 1];
+        double afirsttotal = afirstdistances[afirstdistances.Count - 1];
+        double asecondtotal = aseconddistances[aseconddistances.Count - 1];
 
         // Totals 1200 and 800 give a factor of 1.5, so 400 on the second list becomes 600.
-        double asizelist = astepback / addstepforback;
+        double ascale = afirsttotal / asecondtotal;
 
-        awidth = asizelist;
-        for (int l = 0; l < aarray.Count; l++)
+        alengthscale = ascale;
+        for (int l = 0; l < aseconddistances.Count; l++)
         {
-            aarray[l] = aarray[l] * asizelist;
+            aseconddistances[l] = aseconddistances[l] * ascale;
         }
-        aarrayResCalc.AddRange(axarrgiparr);
-        aarrayResCalc.AddRange(aarray);
+        amerged.AddRange(afirstdistances);
+        amerged.AddRange(aseconddistances);
 
-        aarrayResCalc.Sort();
+        amerged.Sort();
 
-        asizelist = addstepforback / astepback;
+        ascale = asecondtotal / afirsttotal;
 
-        for (int l = 0; l < aarrayResCalc.Count; l++)
+        for (int l = 0; l < amerged.Count; l++)
         {
-            alistarrtoarr.Add(aarrayResCalc[l] * asizelist);
+            amergedsecond.Add(amerged[l] * ascale);
         }
     }
 
@@ -468,33 +468,33 @@ class SpiralStairBuilder
     /// Places matching breakpoints on the outer and inner contours by proportional length. Both
     /// offset polygons then have the same number of points and can be paired.
     /// </summary>
-    internal void BuildOffsetPolygons(Tekla.Structures.Model.Polygon aoserlist, Tekla.Structures.Model.Polygon aoserlistsec,
+    internal void BuildOffsetPolygons(Tekla.Structures.Model.Polygon aoutercontour, Tekla.Structures.Model.Polygon ainnercontour,
     ref Tekla.Structures.Model.Polygon asetpoints, ref Tekla.Structures.Model.Polygon asetpointsec)
     {
-        List<double> setpointm = new List<double>();
-        List<double> setpointfirst = new List<double>();
+        List<double> aouterlengths = new List<double>();
+        List<double> ainnerlengths = new List<double>();
 
-        double adist = GetCumulativeLengths(aoserlist, ref setpointm);
+        double adist = GetCumulativeLengths(aoutercontour, ref aouterlengths);
 
-        GetCumulativeLengths(aoserlistsec, ref setpointfirst);
+        GetCumulativeLengths(ainnercontour, ref ainnerlengths);
 
-        List<double> arrrcopy = new List<double>();
-        List<double> arrrcopysec = new List<double>();
+        List<double> aouterdistances = new List<double>();
+        List<double> ainnerdistances = new List<double>();
 
-        List<double> toarr1 = setpointm;
-        List<double> toarr2 = setpointfirst;
+        List<double> toarr1 = aouterlengths;
+        List<double> toarr2 = ainnerlengths;
 
-        MergeNormalizedDistances(toarr1, toarr2, ref arrrcopy, ref arrrcopysec);
+        MergeNormalizedDistances(toarr1, toarr2, ref aouterdistances, ref ainnerdistances);
         // Zero is added so both polygons start at their first vertex.
-        arrrcopy.Insert(0, 0);
-        arrrcopysec.Insert(0, 0);
+        aouterdistances.Insert(0, 0);
+        ainnerdistances.Insert(0, 0);
 
-        List<T3D.Point> setpoints, setpointsfirst;
-        setpoints = GetPointsAtDistances(arrrcopysec, aoserlistsec.Points.ToPointList());
+        List<T3D.Point> ainnerpoints, aouterpoints;
+        ainnerpoints = GetPointsAtDistances(ainnerdistances, ainnercontour.Points.ToPointList());
 
-        setpointsfirst = GetPointsAtDistances(arrrcopy, aoserlist.Points.ToPointList());
-        asetpoints.Points.AddRange(setpointsfirst);
-        asetpointsec.Points.AddRange(setpoints);
+        aouterpoints = GetPointsAtDistances(aouterdistances, aoutercontour.Points.ToPointList());
+        asetpoints.Points.AddRange(aouterpoints);
+        asetpointsec.Points.AddRange(ainnerpoints);
     }
 
     /// <summary>
