@@ -481,10 +481,7 @@ class SpiralStairBuilder
         List<double> aouterdistances = new List<double>();
         List<double> ainnerdistances = new List<double>();
 
-        List<double> toarr1 = aouterlengths;
-        List<double> toarr2 = ainnerlengths;
-
-        MergeNormalizedDistances(toarr1, toarr2, ref aouterdistances, ref ainnerdistances);
+        MergeNormalizedDistances(aouterlengths, ainnerlengths, ref aouterdistances, ref ainnerdistances);
         // Zero is added so both polygons start at their first vertex.
         aouterdistances.Insert(0, 0);
         ainnerdistances.Insert(0, 0);
