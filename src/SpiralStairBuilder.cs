@@ -357,23 +357,23 @@ class SpiralStairBuilder
     /// These are found on the bottom offset level in the first step's plane.
     /// </summary>
     internal List<List<T3D.LineSegment>> BuildRowSegments(List<List<Tekla.Structures.Model.Polygon>> apolylist,
-    List<List<T3D.Point>> pointhowmuch,
-    List<List<T3D.Point>> pointhowmuchsec, ref double abottomline)
+    List<List<T3D.Point>> aouterrows,
+    List<List<T3D.Point>> ainnerrows, ref double abottomline)
     {
-        List<List<T3D.LineSegment>> alistofpoint1 = new List<List<T3D.LineSegment>>();
+        List<List<T3D.LineSegment>> arowsegments = new List<List<T3D.LineSegment>>();
 
         abottomline = 0;
 
         for (int k = 0; k < apolylist.Count; k++)
         {
-            alistofpoint1.Add(new List<T3D.LineSegment>());
+            arowsegments.Add(new List<T3D.LineSegment>());
 
             if (k == 0 || k == 1)
             {
-                cs_net_lib.SetPlane apointss = new cs_net_lib.SetPlane(model);
-                apointss.Add(apolylist[k]);
-                apointss.Add(new T3D.LineSegment[] { olist[0].PrimaryEdge });
-                apointss.Begin(olist[0].Plate.GetCoordinateSystem());
+                cs_net_lib.SetPlane aplane = new cs_net_lib.SetPlane(model);
+                aplane.Add(apolylist[k]);
+                aplane.Add(new T3D.LineSegment[] { olist[0].PrimaryEdge });
+                aplane.Begin(olist[0].Plate.GetCoordinateSystem());
 
                 for (int i = 0; i < apolylist[k].Count; i++)
                 {
@@ -387,39 +387,39 @@ class SpiralStairBuilder
                             // the outer side.
                             if (Compare.GT((apolylist[k][i].Points[j1] as T3D.Point).X, 1))
                             {
-                                if (pointhowmuchsec.Count == k)
+                                if (ainnerrows.Count == k)
                                 {
-                                    pointhowmuchsec.Add(new List<T3D.Point>());
+                                    ainnerrows.Add(new List<T3D.Point>());
                                 }
                                 if (Compare.GE((apolylist[k][i].Points[j1] as T3D.Point).X, olist[0].PrimaryEdge.Point2.X - 2))
                                 {
-                                    pointhowmuchsec[pointhowmuchsec.Count - 1].Add(apolylist[k][i].Points[j1] as T3D.Point);
+                                    ainnerrows[ainnerrows.Count - 1].Add(apolylist[k][i].Points[j1] as T3D.Point);
                                 }
                             }
                             else
                             {
-                                if (pointhowmuch.Count == k)
+                                if (aouterrows.Count == k)
                                 {
-                                    pointhowmuch.Add(new List<T3D.Point>());
+                                    aouterrows.Add(new List<T3D.Point>());
                                 }
-                                pointhowmuch[pointhowmuch.Count - 1].Add(apolylist[k][i].Points[j1] as T3D.Point);
+                                aouterrows[aouterrows.Count - 1].Add(apolylist[k][i].Points[j1] as T3D.Point);
                             }
                         }
                     }
                 }
-                if (pointhowmuch.Count - 1 == k)
+                if (aouterrows.Count - 1 == k)
                 {
-                    if (pointhowmuch[k].Count > 0)
-                        Geo.SortPoints2D(pointhowmuch[k], olist[0].PrimaryEdge.Point1);
+                    if (aouterrows[k].Count > 0)
+                        Geo.SortPoints2D(aouterrows[k], olist[0].PrimaryEdge.Point1);
                 }
 
-                if (pointhowmuchsec.Count - 1 == k)
+                if (ainnerrows.Count - 1 == k)
                 {
-                    if (pointhowmuchsec[k].Count > 0)
-                        Geo.SortPoints2D(pointhowmuchsec[k], olist[0].PrimaryEdge.Point2);
+                    if (ainnerrows[k].Count > 0)
+                        Geo.SortPoints2D(ainnerrows[k], olist[0].PrimaryEdge.Point2);
                 }
 
-                apointss.End();
+                aplane.End();
             }
 
             for (int i = 0; i < apolylist[k].Count; i++)
@@ -428,40 +428,40 @@ class SpiralStairBuilder
                 // edges.
                 if (plycontourout[k][i].Points.Count == 4)
                 {
-                    alistofpoint1[alistofpoint1.Count - 1].Add(new T3D.LineSegment(apolylist[k][i].Points[0] as T3D.Point, apolylist[k][i].Points[3] as T3D.Point));
+                    arowsegments[arowsegments.Count - 1].Add(new T3D.LineSegment(apolylist[k][i].Points[0] as T3D.Point, apolylist[k][i].Points[3] as T3D.Point));
 
-                    alistofpoint1[alistofpoint1.Count - 1].Add(new T3D.LineSegment(apolylist[k][i].Points[1] as T3D.Point, apolylist[k][i].Points[2] as T3D.Point));
+                    arowsegments[arowsegments.Count - 1].Add(new T3D.LineSegment(apolylist[k][i].Points[1] as T3D.Point, apolylist[k][i].Points[2] as T3D.Point));
 
                 }
                 else
                 {
-                    alistofpoint1[alistofpoint1.Count - 1].Add(new T3D.LineSegment(apolylist[k][i].Points[0] as T3D.Point, apolylist[k][i].Points[1] as T3D.Point));
+                    arowsegments[arowsegments.Count - 1].Add(new T3D.LineSegment(apolylist[k][i].Points[0] as T3D.Point, apolylist[k][i].Points[1] as T3D.Point));
 
-                    alistofpoint1[alistofpoint1.Count - 1].Add(new T3D.LineSegment(apolylist[k][i].Points[1] as T3D.Point, apolylist[k][i].Points[2] as T3D.Point));
+                    arowsegments[arowsegments.Count - 1].Add(new T3D.LineSegment(apolylist[k][i].Points[1] as T3D.Point, apolylist[k][i].Points[2] as T3D.Point));
                 }
 
             }
-            if (pointhowmuch.Count - 1 == k)
+            if (aouterrows.Count - 1 == k)
             {
-                for (int i = 0; i < pointhowmuch[pointhowmuch.Count - 1].Count; i++)
+                for (int i = 0; i < aouterrows[aouterrows.Count - 1].Count; i++)
                 {
-                    for (int j = 0; j < pointhowmuchsec[pointhowmuchsec.Count - 1].Count; j++)
+                    for (int j = 0; j < ainnerrows[ainnerrows.Count - 1].Count; j++)
                     {
-                        alistofpoint1[alistofpoint1.Count - 1].Add(new T3D.LineSegment(
-                          pointhowmuch[pointhowmuch.Count - 1][i],
-                          pointhowmuchsec[pointhowmuchsec.Count - 1][j]));
+                        arowsegments[arowsegments.Count - 1].Add(new T3D.LineSegment(
+                          aouterrows[aouterrows.Count - 1][i],
+                          ainnerrows[ainnerrows.Count - 1][j]));
                     }
                 }
             }
         }
 
-        for (int k = 0; k < pointhowmuch.Count; k++)
+        for (int k = 0; k < aouterrows.Count; k++)
         {
-            PolygonOperation.RemoveUnnecessaryPolygonPoints(pointhowmuch[k]);
-            PolygonOperation.RemoveUnnecessaryPolygonPoints(pointhowmuchsec[k]);
+            PolygonOperation.RemoveUnnecessaryPolygonPoints(aouterrows[k]);
+            PolygonOperation.RemoveUnnecessaryPolygonPoints(ainnerrows[k]);
         }
 
-        return alistofpoint1;
+        return arowsegments;
     }
 
     /// <summary>
