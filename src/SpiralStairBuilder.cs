@@ -269,23 +269,23 @@ class SpiralStairBuilder
     /// twice.
     /// </summary>
     internal void InsertPointsAtDistances(
-    ref Tekla.Structures.Model.Polygon basesurf, List<double> anot_dist)
+    ref Tekla.Structures.Model.Polygon basesurf, List<double> adistances)
     {
         Tekla.Structures.Model.Polygon asetpoints = new Tekla.Structures.Model.Polygon();
         double sum = 0;
-        double tsumb = 0;
+        double aprevious = 0;
         int sub_start_point = 0;
         asetpoints.Points.Add(basesurf.Points[0]);
         for (int i = 1; i < basesurf.Points.Count; i++)
         {
-            tsumb = sum;
+            aprevious = sum;
             sum += Geo.GetDistanceBeetveenTwoPoints3D(basesurf.Points[i - 1] as T3D.Point,
               basesurf.Points[i] as T3D.Point);
-            for (int j1 = sub_start_point; j1 < anot_dist.Count; j1++)
+            for (int j1 = sub_start_point; j1 < adistances.Count; j1++)
             {
-                if (Compare.LE(tsumb, anot_dist[j1]) && Compare.GE(sum, anot_dist[j1]))
+                if (Compare.LE(aprevious, adistances[j1]) && Compare.GE(sum, adistances[j1]))
                 {
-                    double b = anot_dist[j1] - tsumb;
+                    double b = adistances[j1] - aprevious;
                     T3D.Point setpointtrans = Geo.MovePointOnLine(basesurf.Points[i - 1] as T3D.Point,
                       basesurf.Points[i] as T3D.Point, b);
                     sub_start_point = j1;
