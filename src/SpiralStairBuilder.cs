@@ -285,9 +285,8 @@ class SpiralStairBuilder
             {
                 if (Compare.LE(aprevious, adistances[j1]) && Compare.GE(sum, adistances[j1]))
                 {
-                    double b = adistances[j1] - aprevious;
                     T3D.Point setpointtrans = Geo.MovePointOnLine(basesurf.Points[i - 1] as T3D.Point,
-                      basesurf.Points[i] as T3D.Point, b);
+                      basesurf.Points[i] as T3D.Point, adistances[j1] - aprevious);
                     sub_start_point = j1;
                     asetpoints.Points.Add(setpointtrans);
                 }
