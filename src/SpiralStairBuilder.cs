@@ -499,7 +499,7 @@ class SpiralStairBuilder
     /// across the width.
     /// </summary>
     internal void BuildStairGeometry(List<Tekla.Structures.Model.ContourPlate> base_bot,
-    ArrayList default_base_plate, List<T3D.Point> combot, List<T3D.Point> combotec, ref T3D.Point botpointfirst, ref T3D.Point botpointsec, ref bool besteck)
+    ArrayList default_base_plate, List<T3D.Point> centerpoints, List<T3D.Point> stependpoints, ref T3D.Point botpointfirst, ref T3D.Point botpointsec, ref bool besteck)
     {
         olistbotcontour = base_bot;
         List<T3D.Point> pointscontourbotfirst = new List<T3D.Point>();
@@ -551,27 +551,27 @@ class SpiralStairBuilder
 
         // There is one end point per cut. Steps left uncut at the start (FirstStepOption 1 or no
         // rise) have none, so the end points belong to the steps from index acut on.
-        int acut = combotec.Count > 0 ? base_bot.Count - combotec.Count : 0;
+        int acut = stependpoints.Count > 0 ? base_bot.Count - stependpoints.Count : 0;
         cs_net_lib.SetPlane aplane = new cs_net_lib.SetPlane(model);
         aplane.Add(pointscontourbotfirst);
-        aplane.Add(combotec);
-        for (int k = 0; k < combotec.Count; k++)
+        aplane.Add(stependpoints);
+        for (int k = 0; k < stependpoints.Count; k++)
         {
             aplane.Begin(olistbotcontour[k + acut].GetCoordinateSystem());
-            combotec[k].X = 0;
+            stependpoints[k].X = 0;
             aplane.End();
         }
 
         List<List<T3D.Point>> abothits = Enumerable.Range(0, acut).Select(i => new List<T3D.Point>()).ToList();
-        for (int k = 0; k < combotec.Count; k++)
+        for (int k = 0; k < stependpoints.Count; k++)
         {
             cs_net_lib.SetPlane asideplane = new cs_net_lib.SetPlane(model);
             asideplane.Add(pointscontourbotsec);
             asideplane.Add(pointscontourbotfirst);
-            asideplane.Add(combotec);
+            asideplane.Add(stependpoints);
             asideplane.Begin(olistbotcontour[k + acut].GetCoordinateSystem());
-            T3D.Point astart = new T3D.Point(combotec[k]);
-            T3D.Point aend = new T3D.Point(combotec[k]);
+            T3D.Point astart = new T3D.Point(stependpoints[k]);
+            T3D.Point aend = new T3D.Point(stependpoints[k]);
             // A side line from the step start runs 100 past the step width and 10 below it, so it
             // crosses the plate. The two hits mark the outer and inner edge points.
             aend.X = Geo.GetDistanceBeetveenTwoPoints2D(pointscontourbotfirst[k + acut], pointscontourbotsec[k + acut]) + 100;
