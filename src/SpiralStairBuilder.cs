@@ -150,8 +150,8 @@ class SpiralStairBuilder
 
     /// <summary>
     /// Draws the outline and edges of the face group connected to the face holding the given
-    /// points. Neighbours tilted 45 degrees or more are cut off. Shared edges are drawn once, and
-    /// the other edges are numbered.
+    /// points. Neighbours tilted 45 degrees or more are cut off. The outline is drawn, and the
+    /// edges inside it are numbered.
     /// </summary>
     internal static void DrawPartSegments(List<T3D.Point> points, Tekla.Structures.Model.Part base_plate)
     {
