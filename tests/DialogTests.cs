@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Issue 7: the dialog edits the plug-in's attributes through the bound controls.</summary>
+    /// <summary>The dialog edits the plug-in's attributes through the bound controls.</summary>
     public class DialogTests
     {
         private static T C<T>(MainForm form, string field)

@@ -9,7 +9,7 @@ using Model = Tekla.Structures.Model.Model;
 
 namespace Tests
 {
-    /// <summary>Issue 5: the helper library's rules the plug-in's jobs rest on.</summary>
+    /// <summary>The helper library's rules the plug-in's jobs rest on.</summary>
     public class LibraryTests
     {
         private static void AssertPoint(double x, double y, double z, Point p)

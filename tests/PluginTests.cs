@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Issue 6: the licence check guards the build.</summary>
+    /// <summary>The licence check guards the build.</summary>
     public class PluginTests
     {
         [Fact]
