@@ -39,26 +39,13 @@ namespace CS_Spiral_concrete_stairs_Net_m006
 			return c.Name == StringResolver.LookupString(8507);
 		}
 
-		public void EnableControl2(Control c) { c.Enabled = true; }
-		public void EnableControlA2(Control c) { c.Enabled = true; }
-		public void EnableControlB2(Control c) { c.Enabled = true; }
-		public void EnableControlC2(Control c) { c.Enabled = true; }
-		public void EnableControlD2(Control c) { c.Enabled = true; }
-
-		public void DisableControlA2(Control c) { c.Enabled = false; }
-		public void DisableControlB2(Control c) { c.Enabled = false; }
-		public void DisableControlC2(Control c) { c.Enabled = false; }
-		public void DisableControlD2(Control c) { c.Enabled = false; }
-		public void DisableControlE2(Control c) { c.Enabled = false; }
-		public void DisableControlF2(Control c) { c.Enabled = false; }
-		public void DisableControlG2(Control c) { c.Enabled = false; }
+		public void EnableControl(Control c) { c.Enabled = true; }
+		public void DisableControl(Control c) { c.Enabled = false; }
 
 		// The name predicates pick the image combos of the group they are applied to in MainForm.
-		public bool NameContainsPrimary2(Control c) { return IsImageCombo(c, 8516); }     // primary group
-		public bool NameContainsTertiary2(Control c) { return IsImageCombo(c, 8498); }    // applied to the tertiary group
-		public bool NameContainsSecondary2(Control c) { return IsImageCombo(c, 8507); }   // applied to the secondary group
-		public bool NameContainsQuaternary2(Control c) { return IsImageCombo(c, 8507); }  // applied to the secondary group
-		public bool NameContainsQuinary2(Control c) { return IsImageCombo(c, 8498); }     // applied to the tertiary group
+		public bool NameContainsPrimary(Control c) { return IsImageCombo(c, 8516); }
+		public bool NameContainsSecondary(Control c) { return IsImageCombo(c, 8507); }
+		public bool NameContainsTertiary(Control c) { return IsImageCombo(c, 8498); }
 
 		private static bool IsImageCombo(Control c, int fragmentId)
 		{

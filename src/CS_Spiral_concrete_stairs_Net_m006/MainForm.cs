@@ -435,45 +435,45 @@ namespace CS_Spiral_concrete_stairs_Net_m006
 				// Exact-name matches are dropped from the secondary group before any case runs, so
 				// the case handlers never touch those controls.
 				secondaryControls.RemoveAll(ControlHandlers.Instance.MatchesExactName);
-				primaryControls.ForEach(ControlHandlers.Instance.EnableControl2);
-				primaryControls.FindAll(ControlHandlers.Instance.NameContainsPrimary2).ForEach(ApplyLayoutToControl);
+				primaryControls.ForEach(ControlHandlers.Instance.EnableControl);
+				primaryControls.FindAll(ControlHandlers.Instance.NameContainsPrimary).ForEach(ApplyLayoutToControl);
 			}
 
 			switch (viewMode)
 			{
 				case ViewMode.noOpening:
-					secondaryControls.ForEach(ControlHandlers.Instance.DisableControlA2);
-					tertiaryControls.ForEach(ControlHandlers.Instance.DisableControlB2);
-					primaryControls.ForEach(ControlHandlers.Instance.DisableControlC2);
+					secondaryControls.ForEach(ControlHandlers.Instance.DisableControl);
+					tertiaryControls.ForEach(ControlHandlers.Instance.DisableControl);
+					primaryControls.ForEach(ControlHandlers.Instance.DisableControl);
 					break;
 
 				case ViewMode.squareOpening_vertical:
-					secondaryControls.ForEach(ControlHandlers.Instance.DisableControlD2);
-					tertiaryControls.ForEach(ControlHandlers.Instance.DisableControlE2);
+					secondaryControls.ForEach(ControlHandlers.Instance.DisableControl);
+					tertiaryControls.ForEach(ControlHandlers.Instance.DisableControl);
 					// Every opening case re-enables this box; it is listed separately because it
 					// may fall outside the name-based groups.
 					fourthText1.Enabled = true;
 					break;
 
 				case ViewMode.bothOpenings_vertical:
-					secondaryControls.ForEach(ControlHandlers.Instance.DisableControlF2);
-					tertiaryControls.ForEach(ControlHandlers.Instance.EnableControlA2);
-					tertiaryControls.FindAll(ControlHandlers.Instance.NameContainsTertiary2).ForEach(ApplyStyleToControl);
+					secondaryControls.ForEach(ControlHandlers.Instance.DisableControl);
+					tertiaryControls.ForEach(ControlHandlers.Instance.EnableControl);
+					tertiaryControls.FindAll(ControlHandlers.Instance.NameContainsTertiary).ForEach(ApplyStyleToControl);
 					fourthText1.Enabled = true;
 					break;
 
 				case ViewMode.squareOpening_vertical_short:
-					secondaryControls.ForEach(ControlHandlers.Instance.EnableControlB2);
-					tertiaryControls.ForEach(ControlHandlers.Instance.DisableControlG2);
-					secondaryControls.FindAll(ControlHandlers.Instance.NameContainsSecondary2).ForEach(ApplyValidationToControl);
+					secondaryControls.ForEach(ControlHandlers.Instance.EnableControl);
+					tertiaryControls.ForEach(ControlHandlers.Instance.DisableControl);
+					secondaryControls.FindAll(ControlHandlers.Instance.NameContainsSecondary).ForEach(ApplyValidationToControl);
 					fourthText1.Enabled = true;
 					break;
 
 				case ViewMode.bothOpenings_vertical_short:
-					secondaryControls.ForEach(ControlHandlers.Instance.EnableControlC2);
-					tertiaryControls.ForEach(ControlHandlers.Instance.EnableControlD2);
-					secondaryControls.FindAll(ControlHandlers.Instance.NameContainsQuaternary2).ForEach(ApplyBindingToControl);
-					tertiaryControls.FindAll(ControlHandlers.Instance.NameContainsQuinary2).ForEach(ApplyDefaultsToControl);
+					secondaryControls.ForEach(ControlHandlers.Instance.EnableControl);
+					tertiaryControls.ForEach(ControlHandlers.Instance.EnableControl);
+					secondaryControls.FindAll(ControlHandlers.Instance.NameContainsSecondary).ForEach(ApplyBindingToControl);
+					tertiaryControls.FindAll(ControlHandlers.Instance.NameContainsTertiary).ForEach(ApplyDefaultsToControl);
 					fourthText1.Enabled = true;
 					break;
 			}
